@@ -1,0 +1,11 @@
+namespace ResultProcessingTool
+{
+    internal enum ApplicationState
+    {
+        Initializing,
+        Normal,
+        CleaningUp,
+        ShuttingDown,
+        Exiting
+    }
+}

@@ -1,0 +1,11 @@
+namespace ResultProcessingTool
+{
+    public enum DeleteFilesOption
+    {
+        Invalid,
+        DoNotDelete,
+        Immediately,
+        AfterDays,
+        AfterNumberOfFiles
+    }
+}

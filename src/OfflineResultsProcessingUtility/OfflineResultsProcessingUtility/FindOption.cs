@@ -1,0 +1,9 @@
+namespace ResultProcessingTool
+{
+    public enum FindOption
+    {
+        InvalidOptions,
+        FindByTSRID,
+        FindByPath
+    }
+}

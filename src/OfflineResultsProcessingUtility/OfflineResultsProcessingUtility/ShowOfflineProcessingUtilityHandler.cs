@@ -1,0 +1,3 @@
+namespace ResultProcessingTool {
+    public delegate void ShowOfflineProcessingUtilityHandler(object sender);
+}

@@ -1,0 +1,69 @@
+using System;
+using NationalInstruments.TestStand.Interop.API;
+
+namespace ResultProcessingTool
+{
+    internal class StationCallbacksCache : IDisposable
+    {
+        private SequenceFile mUserStationCallbacksFile = null;
+        private SequenceFile mNIStationCallbacksFile = null;
+        private Engine mEngine = null;
+        private bool _disposed;
+        public StationCallbacksCache(Engine engine)
+        {
+            mEngine = engine;
+            string userStationCallbacksFilePath = engine.GetTestStandPath(TestStandPaths.TS_UserStationCallbacks) + "\\Callbacks\\Station\\StationCallbacks.seq";
+            string nIStationCallbacksFilePath = engine.GetTestStandPath(TestStandPaths.TS_NationalInstrumentsStationCallbacks) + "\\Callbacks\\Station\\StationCallbacks.seq";
+
+            try
+            {
+                this.mUserStationCallbacksFile = engine.GetSequenceFileEx(userStationCallbacksFilePath, 0, TypeConflictHandlerTypes.ConflictHandler_Prompt);
+            }
+            catch
+            {
+
+            }
+
+            try
+            {
+                this.mNIStationCallbacksFile = engine.GetSequenceFileEx(nIStationCallbacksFilePath, 0, TypeConflictHandlerTypes.ConflictHandler_Prompt);
+            }
+            catch
+            {
+
+            }
+            _disposed = false;
+
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (_disposed == false)
+            {
+                if (disposing == true)
+                {
+                    if (mEngine != null)
+                    {
+                        if (this.mUserStationCallbacksFile != null)
+                        {
+                            mEngine.ReleaseSequenceFileEx(this.mUserStationCallbacksFile, 0);
+                        }
+                        if (this.mNIStationCallbacksFile != null)
+                        {
+                            mEngine.ReleaseSequenceFileEx(this.mNIStationCallbacksFile, 0);
+                        }
+                    }
+                }
+                mEngine = null;
+                mUserStationCallbacksFile = null;
+                mNIStationCallbacksFile = null;
+                _disposed = true;
+            }
+        }
+    }
+}
