@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using ResultProcessingToolData;
+
+namespace OfflineProcessingUtilityProfilesControl
+{
+    /// <summary>
+    /// Keeps the messages that the Logger passes on, and tells the log viewer of each new one.
+    /// </summary>
+    public class LogMessageHandler
+    {
+        private readonly List<LogMessage> mMessages = new List<LogMessage>();
+
+        public event Action<LogMessage> MessageLogged;
+
+        public List<LogMessage> Messages
+        {
+            get
+            {
+                lock (mMessages)
+                {
+                    return new List<LogMessage>(mMessages);
+                }
+            }
+        }
+
+        internal void HandleMessage(LogMessage message)
+        {
+            lock (mMessages)
+            {
+                mMessages.Add(message);
+            }
+            var messageLogged = MessageLogged;
+            if (messageLogged != null)
+            {
+                messageLogged(message);
+            }
+        }
+    }
+}

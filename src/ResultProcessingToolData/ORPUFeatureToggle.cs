@@ -1,0 +1,7 @@
+namespace ResultProcessingToolData
+{
+    public static class ORPUFeatureToggle
+    {
+        public static bool ShowWarningForFeatureToggle { get; set; }
+    }
+}
