@@ -272,11 +272,17 @@ namespace NationalInstruments.TestStand.Interop.UI.Ax
 
     public class AxReportView : AxStandInControl
     {
-        private readonly TextBox mText = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill, Font = new Font(FontFamily.GenericMonospace, 9F) };
+        private readonly TextBox mText = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Font = new Font(FontFamily.GenericMonospace, 9F) };
 
         public AxReportView()
         {
             Controls.Add(mText);
+        }
+
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            mText.Size = ClientSize;
         }
 
         public void UpdateFromFile(string path)

@@ -2,7 +2,7 @@
 // named mutexes, finding a window by its title and sending it a WM_COPYDATA string, across the
 // processes of this machine. A mutex is a locked file in the temporary folder (Mono's named Mutex
 // does not cross processes). Each program that runs ApplicationWrapper.Run listens on a loopback TCP
-// port that it records in <temp>/TestStandStandIn.Windows/<process id>; FindWindow asks each of them
+// port that it records in <temp>/TestStandStandIn.Windows/<display>/<process id>; FindWindow asks each of them
 // for a window with that title (found through X11, whose WM_NAME is a form's Text), and
 // SendStringMessage has the owner call that window's WndProc on its UI thread.
 using System;
@@ -180,7 +180,9 @@ namespace NationalInstruments.TestStand.Utility
 
     internal static class WindowMessageReceiver
     {
-        private static readonly string sDirectory = Path.Combine(Path.GetTempPath(), "TestStandStandIn.Windows");
+        // One folder a display: windows are found on the caller's own X display only.
+        private static readonly string sDirectory = Path.Combine(Path.GetTempPath(), "TestStandStandIn.Windows",
+            (Environment.GetEnvironmentVariable("DISPLAY") ?? "").Replace(':', '_'));
         private static TcpListener sListener;
         private static Form sMainForm;
         private static string sPortFile;

@@ -74,8 +74,8 @@ namespace ResultProcessingTool
         {
             if (!Contains(report.ReportPath))
             {
-                BindingList.Add(report);
                 ReportLocationToIndex.Add(report.ReportPath, NextIndex++);
+                BindingList.Add(report);
                 Resize();
             }
         }
