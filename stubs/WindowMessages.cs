@@ -4,7 +4,8 @@
 // does not cross processes). Each program that runs ApplicationWrapper.Run listens on a loopback TCP
 // port that it records in <temp>/TestStandStandIn.Windows/<display>/<process id>; FindWindow asks each of them
 // for a window with that title (found through X11, whose WM_NAME is a form's Text), and
-// SendStringMessage has the owner call that window's WndProc on its UI thread.
+// SendStringMessage has the owner call that window's WndProc on its UI thread. A request names the
+// process it is for, so that a port that another program has taken over answers nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -225,9 +226,10 @@ namespace NationalInstruments.TestStand.Utility
                     {
                         var stream = client.GetStream();
                         var request = new StreamReader(stream).ReadLine().Split(' ');
-                        var answer = request[0] == "FIND"
-                            ? ((IntPtr)sMainForm.Invoke((Func<IntPtr>)(() => FindOwnWindow(FromBase64(request[1]))))).ToInt64()
-                            : Deliver(new IntPtr(long.Parse(request[1])), uint.Parse(request[2]), FromBase64(request[3]));
+                        var answer = request[0] != Path.GetFileName(sPortFile) ? 0
+                            : request[1] == "FIND"
+                            ? ((IntPtr)sMainForm.Invoke((Func<IntPtr>)(() => FindOwnWindow(FromBase64(request[2]))))).ToInt64()
+                            : Deliver(new IntPtr(long.Parse(request[2])), uint.Parse(request[3]), FromBase64(request[4]));
                         var bytes = Encoding.ASCII.GetBytes(answer + "\n");
                         stream.Write(bytes, 0, bytes.Length);
                     }
@@ -355,7 +357,7 @@ namespace NationalInstruments.TestStand.Utility
                     {
                         client.Connect(IPAddress.Loopback, int.Parse(File.ReadAllText(portFile)));
                         var stream = client.GetStream();
-                        var bytes = Encoding.ASCII.GetBytes(request + "\n");
+                        var bytes = Encoding.ASCII.GetBytes(Path.GetFileName(portFile) + " " + request + "\n");
                         stream.Write(bytes, 0, bytes.Length);
                         answer = new StreamReader(stream).ReadLine();
                     }
@@ -367,6 +369,11 @@ namespace NationalInstruments.TestStand.Utility
                 }
                 catch (Exception)
                 {
+                }
+                if (answer == "0" && System.Diagnostics.Process.GetProcesses().All(process => process.Id.ToString() != Path.GetFileName(portFile)))
+                {
+                    // Another program listens on the port of one that has ended.
+                    File.Delete(portFile);
                 }
                 long value;
                 if (answer != null && long.TryParse(answer, out value))

@@ -261,7 +261,7 @@ namespace ResultProcessingTool
 
         private void ParseProcessProfiles(string[] args, int argumentIndex, ref CommandLineData data)
         {
-            if (args.Length >= argumentIndex + 1)
+            if (args.Length >= argumentIndex + 2)
             {
                 for (var i = argumentIndex + 1; i < args.Length; ++i)
                 {
@@ -388,7 +388,7 @@ namespace ResultProcessingTool
                     {
                         // activate profile even if all files cannot be copied
                         DeserializationProfile profile;
-                        if (!ActivateProfile(data.ProfilesToActivate[0], ref data, out profile))
+                        if (data.ProfilesToActivate.Count == 0 || !ActivateProfile(data.ProfilesToActivate[0], ref data, out profile))
                         {
                             goto default;
                         }
