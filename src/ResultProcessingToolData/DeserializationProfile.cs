@@ -128,9 +128,10 @@ namespace ResultProcessingToolData
 
         #region Scanning
 
+        // Paused profiles are scanned too, so that their files are listed (waiting).
         internal void UpdateScanning()
         {
-            var scan = mActive && Collection != null && !Collection.ProcessingShutDown;
+            var scan = Collection != null && !Collection.ProcessingShutDown;
             lock (mLock)
             {
                 if (scan && mScanTimer == null)
