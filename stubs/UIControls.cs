@@ -170,6 +170,11 @@ namespace NationalInstruments.TestStand.Interop.UI.Ax
 
         public int ExitCode { get; private set; }
 
+        internal bool IsShutDown
+        {
+            get { return mShutDown; }
+        }
+
         public Executions Executions
         {
             get { return new Executions(); }

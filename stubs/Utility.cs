@@ -253,8 +253,13 @@ namespace NationalInstruments.TestStand.Utility
 
     public static class ApplicationWrapper
     {
+        // A main form whose application manager shut down while it was made (an early exit) is not run.
         public static void Run(Form mainForm)
         {
+            if (mainForm.IsDisposed || mainForm.Controls.OfType<AxApplicationMgr>().Any(applicationMgr => applicationMgr.IsShutDown))
+            {
+                return;
+            }
             WindowMessageReceiver.Start(mainForm);
             try
             {

@@ -161,7 +161,7 @@ namespace ResultProcessingTool.Tests
                 {
                     OnDialog(form);
                 }
-                if (!form.IsDisposed && form.Visible)
+                if (!form.IsDisposed && form.Visible && form.DialogResult == DialogResult.None)
                 {
                     form.DialogResult = Answer;
                 }

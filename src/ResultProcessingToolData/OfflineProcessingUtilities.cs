@@ -150,11 +150,19 @@ namespace ResultProcessingToolData
 
         #region Result processing configurations
 
+        // The process model's configurations; none when its configuration file cannot be read.
         public List<ConfigurationSet> GetConfigurationSets()
         {
             var file = mEngine.NewPropertyObjectFile(PropertyObjectFileTypes.FileType_GenericFile);
             file.Path = NativeMethodsWrap.GetResultProcessingConfigurationFilePath(mEngine);
-            file.ReadFile(TypeConflictHandlerTypes.ConflictHandler_AutoResolve);
+            try
+            {
+                file.ReadFile(TypeConflictHandlerTypes.ConflictHandler_AutoResolve);
+            }
+            catch (FormatException)
+            {
+                return new List<ConfigurationSet>();
+            }
             var configurations = file.Data.GetPropertyObject(NativeMethodsWrap.CONFIGURATIONS, (int)PropertyOptions.PropOption_InsertIfMissing);
             return Enumerable.Range(0, configurations.GetNumElements())
                 .Select(i => new ConfigurationSet(configurations.GetPropertyObjectByOffset(i, 0)))

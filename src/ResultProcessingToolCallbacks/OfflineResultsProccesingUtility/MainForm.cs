@@ -2480,7 +2480,7 @@ namespace ResultProcessingTool
         private void ReEnableProcessing()
         {
             Enabled = true;
-            mDeleteTimer.Enabled = false;
+            mDeleteTimer.Enabled = true;
 
             if (mModelSequencesCache == null)
             {
