@@ -85,6 +85,7 @@ namespace ResultProcessingTool.Tests
                     Assert.Equal("Configuration 2", UI.Field<TextBox>(control, "mConfigurationTextBox").Text);
 
                     File.WriteAllText(Path.Combine(inbox, "waiting.tsr"), string.Format(RAW_RESULTS, "W"));
+                    UI.Field<ProfileCollection>(form, "mProfilesCollection").InspectInboxAndOutbox();
                     var tree = UI.Field<TreeView>(control, "mProfilesTree");
                     Assert.True(UI.Pump(() => tree.Nodes[1].Nodes.Count == 1));
                     tree.Nodes[1].Expand();
@@ -178,6 +179,7 @@ namespace ResultProcessingTool.Tests
                     Assert.False(profile.Active);
                     File.WriteAllText(Path.Combine(profile.InboxDirectory, "keep.tsr"), string.Format(RAW_RESULTS, "K"));
                     File.WriteAllText(Path.Combine(profile.InboxDirectory, "drop.tsr"), string.Format(RAW_RESULTS, "D"));
+                    UI.Field<ProfileCollection>(form, "mProfilesCollection").InspectInboxAndOutbox();
                     var list = FilesList(control);
                     Assert.True(UI.Pump(() => list.Items.Count == 2));
 

@@ -128,10 +128,9 @@ namespace ResultProcessingToolData
 
         #region Scanning
 
-        // Paused profiles are scanned too, so that their files are listed (waiting).
         internal void UpdateScanning()
         {
-            var scan = Collection != null && !Collection.ProcessingShutDown;
+            var scan = mActive && Collection != null && !Collection.ProcessingShutDown;
             lock (mLock)
             {
                 if (scan && mScanTimer == null)
