@@ -279,7 +279,7 @@ namespace ResultProcessingTool
 			executablePath = LongPath.Combine( executablePath, "OfflineResultsProcessingUtilityUAC.exe" );
 
 			ProcessStartInfo startInfo = new ProcessStartInfo();
-			startInfo.WorkingDirectory = executablePath;
+			startInfo.WorkingDirectory = LongPath.GetDirectoryName( executablePath );
 			startInfo.FileName = executablePath;
 			if ( !WindowsVistaHelper.HasAdministrativeRight() && WindowsVistaHelper.IsWindowsVistaOrHigher() )
 				startInfo.Verb = "runas";
@@ -310,7 +310,9 @@ namespace ResultProcessingTool
 		private void UpdateLaunchOnStartupButtonText()
 		{
 			var runKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey( @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", false );
-			var isLaunchingOnWindowsStartup = runKey.GetValue( "Offline Processing Utility" ) != null;
+			var isLaunchingOnWindowsStartup = runKey != null && runKey.GetValue( "Offline Processing Utility" ) != null;
+			if ( runKey != null )
+				runKey.Close();
 			if ( isLaunchingOnWindowsStartup )
 			{
 				launchOnStartupLabel.Text = Utils.Translate( "APPLICATION_LAUNCHING_ON_STARTUP" );
