@@ -63,7 +63,7 @@ namespace ResultProcessingTool.Tests
                     Assert.False(profiles.Profiles.Single().Active);
                     Assert.True(profiles.AutomaticallyProcessFilesMissingData);
                     Assert.True(UI.Pump(() => form.IsDisposed));
-                    Assert.Empty(dialogs.Texts);
+                    Assert.True(dialogs.Texts.Count == 0, dialogs.All);
                 }
             });
         }
@@ -87,8 +87,7 @@ namespace ResultProcessingTool.Tests
                     Assert.StartsWith("AskForProfileDialog", dialogs.All);
                     Assert.True(UI.Pump(() => File.Exists(Path.Combine(profile.OutboxDirectory, "clicked.tsr"))));
                     Assert.False(profile.Active);
-                    UI.Click(form, "exitMenuItem");
-                    Assert.True(UI.Pump(() => form.IsDisposed));
+                    UI.Exit(form);
                 }
             });
         }
@@ -101,7 +100,7 @@ namespace ResultProcessingTool.Tests
                 using (new TestStation())
                 using (var dialogs = new Dialogs())
                 {
-                    var form = new MainForm(new[] { "/hide-splash-screen" });
+                    var form = UI.Start();
                     var cases = new[]
                     {
                         Tuple.Create(new[] { "/bogus" }, "/bogus"),
@@ -124,8 +123,7 @@ namespace ResultProcessingTool.Tests
                     Assert.Equal(cases.Length, dialogs.Texts.Count);
                     var log = (OfflineProcessingUtilityProfilesControl.LogMessageHandler)UI.Call(form, "get_logMessageHandler");
                     Assert.Contains(log.Messages, message => message.Symbol == "LOG_TRAY_STATE_NOT_ON_FIRST_LAUNCH");
-                    UI.Click(form, "exitMenuItem");
-                    Assert.True(UI.Pump(() => form.IsDisposed));
+                    UI.Exit(form);
                 }
             });
         }

@@ -20,7 +20,7 @@ namespace ResultProcessingTool.Tests
                 using (var dialogs = new Dialogs())
                 {
                     var settings = station.Write("Cfg/Station.ini", "BreakOnFirstStep = True\n");
-                    var form = new MainForm(new[] { "/hide-splash-screen" });
+                    var form = UI.Start();
                     var profiles = UI.Field<ProfileCollection>(form, "mProfilesCollection");
                     var inboxFile = Path.Combine(profiles.Profiles.Single().InboxDirectory, "a.tsr");
                     File.WriteAllText(inboxFile, ProcessingTests.Tsr("A", true, "SN-1"));
@@ -44,24 +44,26 @@ namespace ResultProcessingTool.Tests
                     UI.Click(form, "exitMenuItem");
                     Assert.False(form.IsDisposed || profiles.ProcessingShutDown);
 
+                    dialogs.Answer = DialogResult.None;
                     dialogs.OnDialog = dialog =>
                     {
                         if (dialog is PromptForIncompleteExecutionsDialog)
                         {
                             UI.Field<Button>(dialog, "mTermAllBtn").PerformClick();
-                            Assert.True(UI.Pump(() => !dialog.Visible));
+                        }
+                        else
+                        {
+                            dialog.DialogResult = DialogResult.Yes;
                         }
                     };
-                    UI.Click(form, "exitMenuItem");
-                    Assert.True(UI.Pump(() => form.IsDisposed));
+                    UI.Exit(form);
                     Assert.Equal(5, dialogs.Texts.Count);
                     Assert.True(File.Exists(inboxFile));
 
                     File.Delete(settings);
-                    var second = new MainForm(new[] { "/hide-splash-screen" });
+                    var second = UI.Start();
                     Assert.Equal(new Rectangle(40, 50, 900, 520), second.Bounds);
-                    UI.Click(second, "exitMenuItem");
-                    Assert.True(UI.Pump(() => second.IsDisposed));
+                    UI.Exit(second);
                 }
             });
         }
@@ -75,11 +77,10 @@ namespace ResultProcessingTool.Tests
                 using (var dialogs = new Dialogs())
                 {
                     station.Write("Cfg/ResultProcessing.cfg", "Configurations = not a value\n");
-                    var form = new MainForm(new[] { "/hide-splash-screen" });
+                    var form = UI.Start();
                     Assert.Contains("Could not read the configuration file", dialogs.Texts.Single());
                     Assert.Single(UI.Field<ProfileCollection>(form, "mProfilesCollection").Profiles);
-                    UI.Click(form, "exitMenuItem");
-                    Assert.True(UI.Pump(() => form.IsDisposed));
+                    UI.Exit(form);
 
                     dialogs.Texts.Clear();
                     var inbox = Directory.CreateDirectory(Path.Combine(station.Public, "In")).FullName;
@@ -92,14 +93,13 @@ namespace ResultProcessingTool.Tests
                             + string.Format(profile + "ProfileOutbox = \"\"\n" + profile + "ProfileActiveOnStartup = {1}\n", i, name == "Good" ? "True" : "False")
                             + string.Format(profile + "ProfileCallbacksFilePath = \"{1}\"\n", i, name == "NoCallbacks" ? "missing.seq" : "")
                             + string.Format(profile + "ProfileResultProcessingConfigurationID = \"{1}\"\n", i, name == "UnknownGuid" ? "{C9}" : "{C1}"))));
-                    var second = new MainForm(new[] { "/hide-splash-screen" });
+                    var second = UI.Start();
                     var message = dialogs.Texts.Single();
                     Assert.True(new[] { "corrupted", "Corrupted", "could not be found", "UnknownGuid", "could not be loaded", "NoCallbacks" }.All(message.Contains), message);
                     var loaded = UI.Field<ProfileCollection>(second, "mProfilesCollection").Profiles;
                     Assert.Equal(new[] { "Good", "UnknownGuid", "NoCallbacks" }, loaded.Select(p => p.Name));
                     Assert.True(loaded.First().Active);
-                    UI.Click(second, "exitMenuItem");
-                    Assert.True(UI.Pump(() => second.IsDisposed));
+                    UI.Exit(second);
                 }
             });
         }

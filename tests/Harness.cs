@@ -85,6 +85,19 @@ namespace ResultProcessingTool.Tests
         {
             Field<MenuItem>(form, menuItem).PerformClick();
         }
+
+        public static MainForm Start()
+        {
+            var form = new MainForm(new[] { "/hide-splash-screen" });
+            Assert.True(Pump(() => form.Visible));
+            return form;
+        }
+
+        public static void Exit(MainForm form)
+        {
+            Click(form, "exitMenuItem");
+            Assert.True(Pump(() => form.IsDisposed));
+        }
     }
 
     // A new, empty station public directory for one test.

@@ -39,7 +39,7 @@ namespace ResultProcessingTool.Tests
                 using (new TestStation())
                 using (var dialogs = new Dialogs())
                 {
-                    var form = new MainForm(new[] { "/hide-splash-screen" });
+                    var form = UI.Start();
                     var profile = UI.Field<ProfileCollection>(form, "mProfilesCollection").Profiles.Single();
                     File.WriteAllText(Path.Combine(profile.InboxDirectory, "a.tsr"), Tsr("A", true, "SN-1", "SN-2"));
                     File.WriteAllText(Path.Combine(profile.InboxDirectory, "b.tsr"), Tsr("B", true, "SN-3", "SN-4"));
@@ -61,9 +61,8 @@ namespace ResultProcessingTool.Tests
 
                     UI.Field<ToolStripMenuItem>(form, "mnuItemCopyPath").PerformClick();
                     Assert.Equal(combo.SelectedValue, Clipboard.GetText());
-                    UI.Click(form, "exitMenuItem");
-                    Assert.True(UI.Pump(() => form.IsDisposed));
-                    Assert.Empty(dialogs.Texts);
+                    UI.Exit(form);
+                    Assert.True(dialogs.Texts.Count == 0, dialogs.All);
                 }
             });
         }

@@ -13,19 +13,6 @@ namespace ResultProcessingTool.Tests
     {
         private const string RAW_RESULTS = "ID = \"{0}\"\nUUTResults[0].SerialNumber = \"SN-1\"\nUUTResults[0].Status = \"Passed\"\nComplete = True\n";
 
-        private static MainForm Start()
-        {
-            var form = new MainForm(new[] { "/hide-splash-screen" });
-            Assert.True(UI.Pump(() => form.Visible));
-            return form;
-        }
-
-        private static void Exit(MainForm form)
-        {
-            UI.Click(form, "exitMenuItem");
-            Assert.True(UI.Pump(() => form.IsDisposed));
-        }
-
         private static ProfilesControl ControlOf(MainForm form)
         {
             return UI.Field<ProfilesControl>(form, "mProfilesControl");
@@ -66,7 +53,7 @@ namespace ResultProcessingTool.Tests
                 using (var station = new TestStation())
                 using (var dialogs = new Dialogs())
                 {
-                    var form = Start();
+                    var form = UI.Start();
                     var control = ControlOf(form);
                     UI.Click(form, "newProfileMenuItem");
                     var profile = ProfilesOf(form)[1];
@@ -90,15 +77,15 @@ namespace ResultProcessingTool.Tests
                     Assert.True(UI.Pump(() => tree.Nodes[1].Nodes.Count == 1));
                     tree.Nodes[1].Expand();
                     Assert.Equal("waiting.tsr", FilesList(control).Items[0].Text);
-                    Exit(form);
+                    UI.Exit(form);
 
-                    var second = Start();
+                    var second = UI.Start();
                     var kept = ProfilesOf(second)[1];
                     Assert.Equal(new[] { "Line B", inbox, profile.OutboxDirectory, profile.ResultProcessingConfigurationSet.GUID },
                         new[] { kept.Name, kept.InboxDirectory, kept.OutboxDirectory, kept.ResultProcessingConfigurationSet.GUID });
                     var keptTree = UI.Field<TreeView>(ControlOf(second), "mProfilesTree");
                     Assert.Equal(new[] { false, true }, keptTree.Nodes.Cast<TreeNode>().Select(node => node.IsExpanded));
-                    Exit(second);
+                    UI.Exit(second);
                     Assert.Equal(2, dialogs.Texts.Count);
                 }
             });
@@ -112,7 +99,7 @@ namespace ResultProcessingTool.Tests
                 using (var station = new TestStation())
                 using (var dialogs = new Dialogs())
                 {
-                    var form = Start();
+                    var form = UI.Start();
                     var control = ControlOf(form);
                     var profiles = ProfilesOf(form);
                     UI.Click(form, "newProfileMenuItem");
@@ -133,8 +120,8 @@ namespace ResultProcessingTool.Tests
 
                     UI.Click(form, "mnuItemCutProfile");
                     Assert.Equal(new[] { "Profile 1", "Profile 2" }, profiles.Select(profile => profile.Name));
-                    Assert.Empty(dialogs.Texts);
-                    Exit(form);
+                    Assert.True(dialogs.Texts.Count == 0, dialogs.All);
+                    UI.Exit(form);
                 }
             });
         }
@@ -147,7 +134,7 @@ namespace ResultProcessingTool.Tests
                 using (new TestStation())
                 using (var dialogs = new Dialogs())
                 {
-                    var form = Start();
+                    var form = UI.Start();
                     var control = ControlOf(form);
                     UI.Click(form, "newProfileMenuItem");
                     dialogs.Answer = DialogResult.No;
@@ -159,7 +146,7 @@ namespace ResultProcessingTool.Tests
                     UI.Field<ToolStripMenuItem>(control, "mDeleteProfileMenuItem").PerformClick();
                     Assert.Equal("Profile 1", ProfilesOf(form).Single().Name);
                     Assert.Equal("Profile 1", control.SelectedProfile.Name);
-                    Exit(form);
+                    UI.Exit(form);
                 }
             });
         }
@@ -172,7 +159,7 @@ namespace ResultProcessingTool.Tests
                 using (new TestStation())
                 using (var dialogs = new Dialogs { Answer = DialogResult.Yes })
                 {
-                    var form = Start();
+                    var form = UI.Start();
                     var control = ControlOf(form);
                     var profile = ProfilesOf(form).Single();
                     UI.Click(form, "activatePauseProfile");
@@ -205,7 +192,7 @@ namespace ResultProcessingTool.Tests
                     Assert.True(control.SelectFile(null, id => id == "k", path => OfflineProcessingUtilities.GetRawResultsFileID(new Engine(), path), id => id.ToLowerInvariant()));
                     Assert.Equal("keep.tsr", list.SelectedItems.Cast<ListViewItem>().Single().Text);
                     Assert.False(control.SelectFile(profile.Name, name => name == "drop.tsr", Path.GetFileName, name => name));
-                    Exit(form);
+                    UI.Exit(form);
                 }
             });
         }

@@ -21,19 +21,6 @@ namespace ResultProcessingTool.Tests
 
         #region Helpers
 
-        private static MainForm Start()
-        {
-            var form = new MainForm(new[] { "/hide-splash-screen" });
-            Assert.True(UI.Pump(() => form.Visible));
-            return form;
-        }
-
-        private static void Exit(MainForm form)
-        {
-            UI.Click(form, "exitMenuItem");
-            Assert.True(UI.Pump(() => form.IsDisposed));
-        }
-
         // Runs body on the UI thread with the utility started on a new station; exits it afterwards unless body did.
         private static void WithUtility(Action<MainForm, TestStation, Dialogs> body)
         {
@@ -42,11 +29,11 @@ namespace ResultProcessingTool.Tests
                 using (var station = new TestStation())
                 using (var dialogs = new Dialogs())
                 {
-                    var form = Start();
+                    var form = UI.Start();
                     body(form, station, dialogs);
                     if (!form.IsDisposed)
                     {
-                        Exit(form);
+                        UI.Exit(form);
                     }
                 }
             });
@@ -206,9 +193,9 @@ namespace ResultProcessingTool.Tests
                     Assert.True(UI.Pump(() => reports.Items.Cast<object>().Any(report => reports.GetItemText(report).StartsWith("Unit" + i + "_Report"))));
                 }
                 Assert.Equal(5, reports.Items.Count);
-                Exit(form);
+                UI.Exit(form);
 
-                var second = Start();
+                var second = UI.Start();
                 object[] kept = null;
                 InSettings(second, dialogs, settings =>
                 {
@@ -217,7 +204,7 @@ namespace ResultProcessingTool.Tests
                     Click(settings, "cancelButton");
                 });
                 Assert.Equal(new object[] { DeleteFilesOption.AfterNumberOfFiles, 7, 3, 5, 5, LoggingLevel.Warn }, kept);
-                Exit(second);
+                UI.Exit(second);
             });
         }
 
@@ -297,9 +284,9 @@ namespace ResultProcessingTool.Tests
                     settings.MinimumLoggingLevel = LoggingLevel.Debug;
                     Click(settings, "okButton");
                 });
-                Exit(form);
+                UI.Exit(form);
 
-                var second = Start();
+                var second = UI.Start();
                 UI.Click(second, "logViewerMenuItem");
                 var viewer = Application.OpenForms.OfType<LogViewerDialog>().Single();
                 Assert.Equal("Log Viewer", viewer.Text);
@@ -321,7 +308,7 @@ namespace ResultProcessingTool.Tests
                 var handler = UI.Field<LogMessageHandler>(second, "<logMessageHandler>k__BackingField");
                 viewer.Close();
                 Assert.Null(typeof(LogMessageHandler).GetField("MessageLogged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(handler));
-                Exit(second);
+                UI.Exit(second);
             });
         }
 

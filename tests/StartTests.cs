@@ -37,13 +37,12 @@ namespace ResultProcessingTool.Tests
                     Assert.True(UI.Pump(() => form.IsDisposed), dialogs.All + " visible=" + form.Visible);
                     Assert.Contains(profile.GUID, File.ReadAllText(station.ConfigurationFile));
 
-                    var second = new MainForm(new[] { "/hide-splash-screen" });
+                    var second = UI.Start();
                     var kept = UI.Field<ProfileCollection>(second, "mProfilesCollection").Profiles.Single();
                     Assert.Equal(new[] { profile.Name, profile.GUID, profile.InboxDirectory }, new[] { kept.Name, kept.GUID, kept.InboxDirectory });
                     Assert.True(kept.Active);
-                    UI.Click(second, "exitMenuItem");
-                    Assert.True(UI.Pump(() => second.IsDisposed));
-                    Assert.Empty(dialogs.Texts);
+                    UI.Exit(second);
+                    Assert.True(dialogs.Texts.Count == 0, dialogs.All);
                 }
             });
         }

@@ -23,7 +23,7 @@ namespace ResultProcessingTool.Tests
                 using (new TestStation())
                 using (var dialogs = new Dialogs())
                 {
-                    var form = new MainForm(new[] { "/hide-splash-screen" });
+                    var form = UI.Start();
                     dialogs.OnDialog = dialog => UI.Call(dialog, "splashScreenPictCtrl_Click", null, null);
                     UI.Click(form, "aboutBoxItem");
                     dialogs.OnDialog = null;
@@ -31,8 +31,7 @@ namespace ResultProcessingTool.Tests
                     Assert.Equal(2, dialogs.Texts.Count);
                     Assert.StartsWith("TestStand: ", dialogs.Texts[0]);
                     Assert.Contains("help topic: 9950", dialogs.Texts[1]);
-                    UI.Click(form, "exitMenuItem");
-                    Assert.True(UI.Pump(() => form.IsDisposed));
+                    UI.Exit(form);
                 }
             });
         }
@@ -72,8 +71,7 @@ namespace ResultProcessingTool.Tests
                     }
                     Assert.Equal(4, dialogs.Texts.Count);
                     Assert.Contains("No matching file", dialogs.Texts[3]);
-                    UI.Click(form, "exitMenuItem");
-                    Assert.True(UI.Pump(() => form.IsDisposed));
+                    UI.Exit(form);
                 }
             });
         }
@@ -86,7 +84,7 @@ namespace ResultProcessingTool.Tests
                 using (new TestStation())
                 using (var dialogs = new Dialogs())
                 {
-                    var form = new MainForm(new[] { "/hide-splash-screen" });
+                    var form = UI.Start();
                     var profile = UI.Field<ProfileCollection>(form, "mProfilesCollection").Profiles.Single();
                     UI.Click(form, "minimizeToSystemTryMenuItem");
                     Assert.True(form.IsInTray && !form.Visible);
@@ -104,7 +102,7 @@ namespace ResultProcessingTool.Tests
                     Assert.True(form.Visible);
                     UI.Field<ToolStripMenuItem>(form, "quitToolStripMenuItem").PerformClick();
                     Assert.True(UI.Pump(() => form.IsDisposed));
-                    Assert.Empty(dialogs.Texts);
+                    Assert.True(dialogs.Texts.Count == 0, dialogs.All);
                 }
             });
         }
@@ -117,7 +115,7 @@ namespace ResultProcessingTool.Tests
                 using (new TestStation())
                 using (new Dialogs())
                 {
-                    var form = new MainForm(new[] { "/hide-splash-screen" });
+                    var form = UI.Start();
                     var profiles = UI.Field<ProfileCollection>(form, "mProfilesCollection");
                     var withErrors = profiles.Profiles.Single();
                     profiles.InsertNew();
@@ -140,8 +138,7 @@ namespace ResultProcessingTool.Tests
                     profiles.InsertNew();
                     UI.Call(form, "mNotifyIcon_MouseMove", null, Mouse(MouseButtons.None));
                     Assert.True(notifyIcon.Text.Length <= 63 && notifyIcon.Text.Contains("1") && notifyIcon.Text.Contains("2"), notifyIcon.Text);
-                    UI.Click(form, "exitMenuItem");
-                    Assert.True(UI.Pump(() => form.IsDisposed));
+                    UI.Exit(form);
                 }
             });
         }

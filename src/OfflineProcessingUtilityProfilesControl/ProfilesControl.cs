@@ -245,7 +245,8 @@ namespace OfflineProcessingUtilityProfilesControl
 
         private static List<object> FilesOf(DeserializationProfile profile)
         {
-            return profile.UnprocessedFiles.Values.Concat(profile.ProcessedFiles)
+            // A file moving to the outbox meanwhile may be in both lists.
+            return profile.UnprocessedFiles.Values.Concat(profile.ProcessedFiles).Distinct()
                 .OrderBy(file => Path.GetFileName(file.Path), StringComparer.OrdinalIgnoreCase)
                 .Cast<object>().ToList();
         }

@@ -206,18 +206,14 @@ namespace ResultProcessingToolData
 
         private void InspectOutbox(DateTime outboxWriteTime)
         {
-            var processedFiles = new Dictionary<string, RawResultsFile>(StringComparer.Ordinal);
-            foreach (var path in ListResultsFiles(OutboxDirectory))
-            {
-                RawResultsFile file;
-                lock (mLock)
-                {
-                    mProcessedFiles.TryGetValue(path, out file);
-                }
-                processedFiles[path] = file ?? ReadProcessedFile(path);
-            }
             lock (mLock)
             {
+                var processedFiles = new Dictionary<string, RawResultsFile>(StringComparer.Ordinal);
+                foreach (var path in ListResultsFiles(OutboxDirectory))
+                {
+                    RawResultsFile file;
+                    processedFiles[path] = mProcessedFiles.TryGetValue(path, out file) ? file : ReadProcessedFile(path);
+                }
                 mProcessedFiles = processedFiles;
                 mOutboxWriteTime = outboxWriteTime;
             }
