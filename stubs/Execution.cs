@@ -46,8 +46,6 @@ namespace NationalInstruments.TestStand.Interop.API
             new Thread(() => Run(sequenceFile, sequenceName, sequenceArgs)) { IsBackground = true }.Start();
         }
 
-        public string ResultStatus { get; private set; }
-
         public string ErrorMessage { get; private set; }
 
         public PropertyObject Result { get; private set; }
@@ -106,12 +104,10 @@ namespace NationalInstruments.TestStand.Interop.API
                 {
                     Result.SetValString("ReportPaths[0]", (int)PropertyOptions.PropOption_InsertIfMissing, reportPath);
                 }
-                ResultStatus = Stopping ? (mTerminationState == ExecutionTerminationStates.ExecutionAborting ? "Aborted" : "Terminated") : "Done";
             }
             catch (Exception exception)
             {
                 ErrorMessage = exception.Message;
-                ResultStatus = "Error";
             }
             finally
             {

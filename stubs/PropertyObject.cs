@@ -21,7 +21,6 @@ namespace NationalInstruments.TestStand.Interop.API
     [Flags]
     public enum PropertyOptions
     {
-        PropOption_NoOptions = 0,
         PropOption_InsertIfMissing = 1,
         PropOption_DoNothingIfExists = 2
     }

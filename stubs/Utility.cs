@@ -4,7 +4,6 @@
 // window bounds and splitter positions in <public>/Cfg/Layout.ini; TSImages loads the .ico files
 // under Components/Icons/; the launcher helpers start the program in the current application domain.
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -279,11 +278,9 @@ namespace NationalInstruments.TestStand.Utility
 
     public class EngineInitializationSettings
     {
-        private readonly Dictionary<InternalStartupOptions, int> mOptions = new Dictionary<InternalStartupOptions, int>();
-
         public void SetInternalStartupOption(InternalStartupOptions option, int value)
         {
-            mOptions[option] = value;
+            // The stand-in station has no startup options.
         }
     }
 
