@@ -80,6 +80,8 @@ namespace ResultProcessingTool.Tests
                     var profile = UI.Field<ProfileCollection>(form, "mProfilesCollection").Profiles.Single();
                     dialogs.OnDialog = dialog =>
                     {
+                        UI.Field<Button>(dialog, "btnOk").PerformClick();
+                        Assert.Equal(DialogResult.None, dialog.DialogResult);
                         UI.Field<ListBox>(dialog, "lstProfiles").SelectedIndex = 0;
                         UI.Field<Button>(dialog, "btnOk").PerformClick();
                     };

@@ -49,10 +49,12 @@ namespace ResultProcessingTool.Tests
                     File.WriteAllText(Path.Combine(profile.InboxDirectory, "Line1_Unit.tsr"), ProcessingTests.Tsr("ID-7", true, "SN-1"));
                     File.WriteAllText(Path.Combine(profile.InboxDirectory, "Other.tsr"), ProcessingTests.Tsr("ID-8", true, "SN-2"));
                     UI.Field<ProfileCollection>(form, "mProfilesCollection").InspectInboxAndOutbox();
+                    UI.Field<ProfileCollection>(form, "mProfilesCollection").InsertNew();
                     var tree = UI.Field<TreeView>(UI.Field<ProfilesControl>(form, "mProfilesControl"), "mProfilesTree");
-                    foreach (var find in new[] { new { Text = "line1", Option = FindOption.FindByPath, Exact = false, Found = "Line1_Unit.tsr" },
-                        new { Text = "ID-8", Option = FindOption.FindByTSRID, Exact = true, Found = "Other.tsr" },
-                        new { Text = "ID", Option = FindOption.FindByTSRID, Exact = true, Found = (string)null } })
+                    foreach (var find in new[] { new { Text = "line1", Option = FindOption.FindByPath, Exact = false, Found = "Line1_Unit.tsr", Profile = (string)null },
+                        new { Text = "ID-8", Option = FindOption.FindByTSRID, Exact = true, Found = "Other.tsr", Profile = (string)null },
+                        new { Text = "ID", Option = FindOption.FindByTSRID, Exact = true, Found = (string)null, Profile = (string)null },
+                        new { Text = "line1", Option = FindOption.FindByPath, Exact = false, Found = (string)null, Profile = "Profile 2" } })
                     {
                         dialogs.OnDialog = dialog =>
                         {
@@ -62,6 +64,7 @@ namespace ResultProcessingTool.Tests
                                 findDialog.TextToFind = find.Text;
                                 findDialog.FindOption = find.Option;
                                 findDialog.ExactMatch = find.Exact;
+                                findDialog.SearchInProfile = find.Profile;
                             }
                         };
                         tree.SelectedNode = null;
@@ -69,8 +72,9 @@ namespace ResultProcessingTool.Tests
                         var selected = tree.SelectedNode == null ? null : tree.SelectedNode.Tag as RawResultsFile;
                         Assert.Equal(find.Found, selected == null ? null : Path.GetFileName(selected.Path));
                     }
-                    Assert.Equal(4, dialogs.Texts.Count);
+                    Assert.Equal(6, dialogs.Texts.Count);
                     Assert.Contains("No matching file", dialogs.Texts[3]);
+                    Assert.Contains("No matching file", dialogs.Texts[5]);
                     UI.Exit(form);
                 }
             });

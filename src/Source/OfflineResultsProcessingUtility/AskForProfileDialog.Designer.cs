@@ -42,6 +42,11 @@ namespace ResultProcessingTool
 
         private void btnOk_Click(object sender, System.EventArgs e)
         {
+            if (lstProfiles.SelectedIndex < 0)
+            {
+                return;
+            }
+
             SelectedProfile = Profiles[lstProfiles.SelectedIndex];
             DialogResult = DialogResult.OK;
         }

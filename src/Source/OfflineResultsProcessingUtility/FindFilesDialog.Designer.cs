@@ -70,7 +70,7 @@ namespace ResultProcessingTool
                 if (value != null)
                 {
                     chkSearchInProfile.Checked = true;
-                    cboProfiles.SelectedText = value;
+                    cboProfiles.SelectedItem = value;
                 }
                 else
                 {
