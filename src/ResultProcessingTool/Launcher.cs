@@ -103,9 +103,8 @@ namespace ResultProcessingTool
 		{
 			try
 			{
-				var releaseSuccess = Win32Wrap.ReleaseMutex(mutex);
-				var closeSuccess = Win32Wrap.CloseHandle(mutex);
-				mutex = IntPtr.Zero;
+				Win32Wrap.ReleaseMutex(mutex);
+				Win32Wrap.CloseHandle(mutex);
 			}
 			catch (Exception exception)
 			{

@@ -20,7 +20,7 @@ namespace ResultProcessingTool
 			InitializeComponent();
 			Icon = Resources.OfflineProcessingUtilityIcon;
 			ApplicationManager = applicationManager;
-			Engine = applicationManager.GetEngine() as Engine;
+			Engine = applicationManager.GetEngine();
 			try
 			{
 				Localizer = new Localizer(Engine);
@@ -36,16 +36,14 @@ namespace ResultProcessingTool
 		private void mTermAllBtn_Click(object sender, EventArgs e)
 		{
 			Engine.TerminateAll();
-			String statusMessage = OfflineProcessingUtilities.Translate(Engine, "STATUS_TERMINATING");
-			mStatusLabel.Text = statusMessage;
+			mStatusLabel.Text = OfflineProcessingUtilities.Translate(Engine, "STATUS_TERMINATING");
 			mTermAllBtn.Enabled = false;
 		}
 
 		private void mAbortAllBtn_Click(object sender, EventArgs e)
 		{
 			Engine.AbortAll();
-			String statusMessage = OfflineProcessingUtilities.Translate(Engine, "STATUS_ABORTING");
-			mStatusLabel.Text = statusMessage;
+			mStatusLabel.Text = OfflineProcessingUtilities.Translate(Engine, "STATUS_ABORTING");
 			mTermAllBtn.Enabled = false;
 			mAbortAllBtn.Enabled = false;
 		}

@@ -85,29 +85,27 @@ namespace ResultProcessingTool
             SelectedIndexChangedCallbackGuard = true;
             try
             {
-                String newPath = ReportsCombo.SelectedValue as String;
+                String selectedPath = ReportsCombo.SelectedValue as String;
 
                 while (Count > MaximumSize)
                 {
-                    Int32 remIndex = 0;
+                    Int32 removeIndex = 0;
 
-                    if (newPath != null && BindingList[0].ReportPath == newPath)
+                    if (selectedPath != null && BindingList[0].ReportPath == selectedPath)
                     {
-                        remIndex = 1;
-                        ReportInformation temp = BindingList[0];
-                        ReportLocationToIndex[temp.ReportPath] += 1;
+                        removeIndex = 1;
+                        ReportLocationToIndex[BindingList[0].ReportPath] += 1;
                     }
 
-                    ReportInformation rem = BindingList[remIndex];
-                    ReportLocationToIndex.Remove(rem.ReportPath);
+                    ReportLocationToIndex.Remove(BindingList[removeIndex].ReportPath);
 
                     ++Offset;
-                    BindingList.RemoveAt(remIndex);
+                    BindingList.RemoveAt(removeIndex);
                 }
 
-                if (newPath != null)
+                if (selectedPath != null)
                 {
-                    ReportsCombo.SelectedValue = newPath;
+                    ReportsCombo.SelectedValue = selectedPath;
                 }
             }
             finally
@@ -152,9 +150,7 @@ namespace ResultProcessingTool
 
         private bool Contains(string path)
         {
-            Boolean result = ReportLocationToIndex.ContainsKey(path);
-
-            return result;
+            return ReportLocationToIndex.ContainsKey(path);
         }
 
         [Conditional("DEBUG")]

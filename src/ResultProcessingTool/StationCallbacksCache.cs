@@ -13,7 +13,7 @@ namespace ResultProcessingTool
         {
             mEngine = engine;
             string userStationCallbacksFilePath = engine.GetTestStandPath(TestStandPaths.TS_UserStationCallbacks) + "\\Callbacks\\Station\\StationCallbacks.seq";
-            string nIStationCallbacksFilePath = engine.GetTestStandPath(TestStandPaths.TS_NationalInstrumentsStationCallbacks) + "\\Callbacks\\Station\\StationCallbacks.seq";
+            string niStationCallbacksFilePath = engine.GetTestStandPath(TestStandPaths.TS_NationalInstrumentsStationCallbacks) + "\\Callbacks\\Station\\StationCallbacks.seq";
 
             try
             {
@@ -26,7 +26,7 @@ namespace ResultProcessingTool
 
             try
             {
-                this.mNIStationCallbacksFile = engine.GetSequenceFileEx(nIStationCallbacksFilePath, 0, TypeConflictHandlerTypes.ConflictHandler_Prompt);
+                this.mNIStationCallbacksFile = engine.GetSequenceFileEx(niStationCallbacksFilePath, 0, TypeConflictHandlerTypes.ConflictHandler_Prompt);
             }
             catch
             {

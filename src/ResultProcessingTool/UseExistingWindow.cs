@@ -21,19 +21,18 @@ namespace ResultProcessingTool
 
         protected override void WndProc(ref System.Windows.Forms.Message m)
         {
-            Boolean invoke = false;
+            Boolean handled = false;
 
             switch (m.Msg)
             {
                 case WM_COPYDATA:
                     try
                     {
-                        Object obj = Marshal.PtrToStructure(m.LParam, typeof(CopyDataStruct));
-                        CopyDataStruct cds = (CopyDataStruct)obj;
+                        CopyDataStruct cds = (CopyDataStruct)Marshal.PtrToStructure(m.LParam, typeof(CopyDataStruct));
                         string[] data = cds.GetMessage().Split('|');
                         mMainForm.EvaluateCommandLineArgs(data, false);
                         mMainForm.IsInTray = false;
-                        invoke = true;
+                        handled = true;
                     }
                     catch (Exception)
                     {
@@ -41,7 +40,7 @@ namespace ResultProcessingTool
                     break;
             }
 
-            if (!invoke)
+            if (!handled)
             {
                 base.WndProc(ref m);
             } 
