@@ -19,7 +19,7 @@ namespace ResultProcessingTool
         }
 
         // The distance between the taskbar and the form when the form is shown.
-        private static readonly int distanceFromTaskbar = SystemInformation.FrameBorderSize.Height;
+        private static readonly int mDistanceFromTaskbar = SystemInformation.FrameBorderSize.Height;
         private Engine mEngine;
 
         public event ShowOfflineProcessingUtilityHandler ShowOfflineProcessingUtility;
@@ -55,15 +55,15 @@ namespace ResultProcessingTool
             Win32.SHAppBarMessage(ABM_GETTASKBARPOS, ref pBar);
             rect = new Rectangle(pBar.rc.Left, pBar.rc.Top, pBar.rc.Width, pBar.rc.Height);
             Screen s = Screen.FromPoint(new Point(rect.Left, rect.Top));
-            Rectangle r = s.Bounds;
+            Rectangle screenBounds = s.Bounds;
 
-            if (r.Top != rect.Top)
+            if (screenBounds.Top != rect.Top)
                 return Edge.Bottom;
-            else if (r.Bottom != rect.Bottom)
+            else if (screenBounds.Bottom != rect.Bottom)
                 return Edge.Top;
-            else if (r.Left != rect.Left)
+            else if (screenBounds.Left != rect.Left)
                 return Edge.Right;
-            else if (r.Right != rect.Right)
+            else if (screenBounds.Right != rect.Right)
                 return Edge.Left;
             else
                 return Edge.Bottom;
@@ -105,7 +105,7 @@ namespace ResultProcessingTool
             Screen s = Screen.FromPoint(new Point(x, y));
             int screenHeight = s.WorkingArea.Height;
             if (taskbarEdge == Edge.Top || taskbarEdge == Edge.Bottom)
-                screenHeight -= distanceFromTaskbar;
+                screenHeight -= mDistanceFromTaskbar;
             if (this.Height > screenHeight)
                 this.Height = screenHeight;
         }
@@ -123,7 +123,7 @@ namespace ResultProcessingTool
             // the form to fit the new formatting.
             this.SuspendLayout();
             lstProfiles.Clear();
-            System.Windows.Forms.ColumnHeader header = lstProfiles.Columns.Add(string.Empty, width);  
+            lstProfiles.Columns.Add(string.Empty, width);
             
             if (profiles.Profiles.Count > 0)
             {
@@ -172,20 +172,20 @@ namespace ResultProcessingTool
             switch (taskbarEdge)
             {
                 case Edge.Left:
-                    left = taskbarRect.Right + distanceFromTaskbar;
+                    left = taskbarRect.Right + mDistanceFromTaskbar;
                     top = mouseY - (Height / 2);
                     break;
                 case Edge.Right:
-                    left = taskbarRect.Left - distanceFromTaskbar - Width;
+                    left = taskbarRect.Left - mDistanceFromTaskbar - Width;
                     top = mouseY - (Height / 2);
                     break;
                 case Edge.Top:
                     left = mouseX - (Width / 2);
-                    top = taskbarRect.Bottom + distanceFromTaskbar;
+                    top = taskbarRect.Bottom + mDistanceFromTaskbar;
                     break;
                 case Edge.Bottom:
                     left = mouseX - (Width / 2);
-                    top = taskbarRect.Top - distanceFromTaskbar - Height;
+                    top = taskbarRect.Top - mDistanceFromTaskbar - Height;
                     break;
             }
 
@@ -194,14 +194,14 @@ namespace ResultProcessingTool
             {
                 left = s.WorkingArea.Right - Width;
                 if (taskbarEdge == Edge.Right)
-                    left -= distanceFromTaskbar;
+                    left -= mDistanceFromTaskbar;
             }
 
             if (top + Height >= s.WorkingArea.Bottom)
             {
                 top = s.WorkingArea.Bottom - Height;
                 if (taskbarEdge == Edge.Bottom)
-                    top -= distanceFromTaskbar;
+                    top -= mDistanceFromTaskbar;
             }
 
             // Set the location of the form.
