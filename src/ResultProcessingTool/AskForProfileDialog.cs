@@ -22,9 +22,9 @@ namespace ResultProcessingTool
             InitializeComponent();
             Icon = Properties.Resources.OfflineProcessingUtilityIcon;
 
-            NationalInstruments.TestStand.Utility.Localizer offlinePermissionsDialogLocalizer =
+            NationalInstruments.TestStand.Utility.Localizer localizer =
                 new NationalInstruments.TestStand.Utility.Localizer(engine);
-            offlinePermissionsDialogLocalizer.LocalizeForm(this, "RESULTS_SERIALIZER", false);
+            localizer.LocalizeForm(this, "RESULTS_SERIALIZER", false);
 
             #endregion
 
