@@ -130,9 +130,9 @@ namespace ResultProcessingTool
 
             cboProfiles.Items.Clear();
 
-            foreach (string profile in profileNames)
+            foreach (string profileName in profileNames)
             {
-                cboProfiles.Items.Add(profile);
+                cboProfiles.Items.Add(profileName);
             }
 
             if (cboProfiles.Items.Count > 0)
