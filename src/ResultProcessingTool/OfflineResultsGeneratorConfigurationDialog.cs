@@ -121,8 +121,8 @@ namespace ResultProcessingTool
 			mEngine = new Engine();
 			Utils = new OfflineProcessingUtilities(mEngine);
 
-			Localizer mLocalizer = new Localizer(mEngine);
-			mLocalizer.LocalizeForm(this, cLocalizedStringSection, false);
+			Localizer localizer = new Localizer(mEngine);
+			localizer.LocalizeForm(this, cLocalizedStringSection, false);
 
 			SetToControls();
 			SetDefaultCursorTimer = new System.Threading.Timer(ChangeCursorToDefault, null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
@@ -185,19 +185,19 @@ namespace ResultProcessingTool
 		{
 			string[] filenames;
 			string[] absolutePaths;
-			object instance;
+			object found;
 			Object unspecified = Type.Missing;
 
-			string filterDescrAndFilters = mEngine.GetResourceString(cLocalizedStringSection, "SELECT_DIRECTORY", Type.Missing, out instance);
-			string title = mEngine.GetResourceString(cLocalizedStringSection, "OK", Type.Missing, out instance);
-			string defaultFile = directoryTextBox.Text;
-			bool foundFile = mEngine.DisplayFileDialog(filterDescrAndFilters, title, defaultFile, out filenames, out absolutePaths,
+			string dialogTitle = mEngine.GetResourceString(cLocalizedStringSection, "SELECT_DIRECTORY", Type.Missing, out found);
+			string selectButtonText = mEngine.GetResourceString(cLocalizedStringSection, "OK", Type.Missing, out found);
+			string initialPath = directoryTextBox.Text;
+			bool pathSelected = mEngine.DisplayFileDialog(dialogTitle, selectButtonText, initialPath, out filenames, out absolutePaths,
 				(Int32)(eFileDialogOptions.foValidateNone |
 				eFileDialogOptions.foRestoreCWD |
 				eFileDialogOptions.foSelect |
 				eFileDialogOptions.foNoReadOnlyReturn |
 				eFileDialogOptions.foNoDereferenceLinks | eFileDialogOptions.foSelectFolders), "", 0, "", unspecified, ref unspecified, ref unspecified);
-			if (foundFile && absolutePaths.GetLength(0) == 1)
+			if (pathSelected && absolutePaths.GetLength(0) == 1)
 			{
 				try
 				{
@@ -276,10 +276,10 @@ namespace ResultProcessingTool
 		{
 			bool foundFile;
 			string path;
-			bool preExisting;
+			bool userCancelled;
 
 			foundFile = mEngine.FindFile(cRelativePathToOfflineProcessingUtility,
-				out path, out preExisting, FindFilePromptOptions.omHide,
+				out path, out userCancelled, FindFilePromptOptions.omHide,
 				FindFileSearchListOptions.omSystemAndUserPathsOnly,
 				false, Type.Missing);
 
