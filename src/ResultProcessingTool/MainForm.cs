@@ -380,7 +380,7 @@ namespace ResultProcessingTool
                         {
                             // ignore return value.
                             DeserializationProfile profile;
-                            var activated = ActivateProfile(profileName, ref data, out profile);
+                            ActivateProfile(profileName, ref data, out profile);
                         }
                         goto default;
                     }
@@ -2208,7 +2208,7 @@ namespace ResultProcessingTool
             OfflineProcessingConfiguration.SetValNumber(DELETE_FILES_OPTION, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 1);
             OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_DAYS_FOR_DELETE, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 30);
             OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_FILES_FOR_DELETE, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 5000);
-            OfflineProcessingConfiguration.SetValNumber(MAXIMUM_CONCURRENCY, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), (double)Math.Min(4, System.Environment.ProcessorCount));
+            OfflineProcessingConfiguration.SetValNumber(MAXIMUM_CONCURRENCY, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), Math.Min(4, System.Environment.ProcessorCount));
             OfflineProcessingConfiguration.SetValNumber(REPORTS_SHOWN, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 100);
             OfflineProcessingConfiguration.SetValNumber(MINIMUM_LOGGING_LEVEL, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 5);
         }
@@ -2291,7 +2291,7 @@ namespace ResultProcessingTool
                 ReportInformation reportInfo;
                 // found it in BindingSource (the drop-down), mark "Seen", and make sure it is
                 // selected in the drop-down
-                var found = ReportsGenerated.GetIndexAndReportForPath(reportPath, out index, out reportInfo);
+                ReportsGenerated.GetIndexAndReportForPath(reportPath, out index, out reportInfo);
                 reportInfo.Seen = true;
                 mReportsComboBox.SelectedIndex = index;
                 mReportsToolTip.SetToolTip(mReportsComboBox, reportPath);
@@ -2647,8 +2647,7 @@ namespace ResultProcessingTool
             var index = mReportsComboBox.SelectedIndex;
             if (index != -1)
             {
-                var info = mReportsComboBox.Items[index];
-                ReportInformation reportInformation = (ReportInformation)info;
+                var reportInformation = (ReportInformation)mReportsComboBox.Items[index];
                 UpdateInterfaceWithReport(reportInformation.ReportPath);
             }
         }
@@ -2850,9 +2849,9 @@ namespace ResultProcessingTool
 
                     OfflineProcessingConfiguration.SetValNumber(DELETE_FILES_OPTION, (int)PropertyOptions.PropOption_InsertIfMissing, (int)dialog.DeleteFilesOption);
                     DeleteFilesOption = dialog.DeleteFilesOption;
-                    OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_DAYS_FOR_DELETE, (int)PropertyOptions.PropOption_InsertIfMissing, (int)dialog.NumberOfDaysForDelete);
+                    OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_DAYS_FOR_DELETE, (int)PropertyOptions.PropOption_InsertIfMissing, dialog.NumberOfDaysForDelete);
                     NumberOfDaysForDelete = dialog.NumberOfDaysForDelete;
-                    OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_FILES_FOR_DELETE, (int)PropertyOptions.PropOption_InsertIfMissing, (int)dialog.NumberOfFilesForDelete);
+                    OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_FILES_FOR_DELETE, (int)PropertyOptions.PropOption_InsertIfMissing, dialog.NumberOfFilesForDelete);
                     NumberOfFilesToKeep = dialog.NumberOfFilesForDelete;
 
                     OfflineProcessingConfiguration.SetValNumber(MAXIMUM_CONCURRENCY, (int)PropertyOptions.PropOption_InsertIfMissing, dialog.MaximumConcurrency);
@@ -3159,8 +3158,7 @@ namespace ResultProcessingTool
             var index = mReportsComboBox.SelectedIndex;
             if (index != -1)
             {
-                var info = mReportsComboBox.Items[index];
-                var reportInformation = info as ReportInformation;
+                var reportInformation = mReportsComboBox.Items[index] as ReportInformation;
                 if (reportInformation != null)
                 {
                     using (new AutoWaitCursor())
