@@ -2205,12 +2205,12 @@ namespace ResultProcessingTool
             }
             OfflineProcessingConfiguration.SetValString(DEFAULT_CALLBACKS_FILE_PATH, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), "");
             OfflineProcessingConfiguration.SetValBoolean(SHOW_REPORTS, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), false);
-            OfflineProcessingConfiguration.SetValNumber(DELETE_FILES_OPTION, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 1);
+            OfflineProcessingConfiguration.SetValNumber(DELETE_FILES_OPTION, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), (int)ResultProcessingTool.DeleteFilesOption.DoNotDelete);
             OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_DAYS_FOR_DELETE, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 30);
             OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_FILES_FOR_DELETE, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 5000);
             OfflineProcessingConfiguration.SetValNumber(MAXIMUM_CONCURRENCY, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), Math.Min(4, System.Environment.ProcessorCount));
             OfflineProcessingConfiguration.SetValNumber(REPORTS_SHOWN, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 100);
-            OfflineProcessingConfiguration.SetValNumber(MINIMUM_LOGGING_LEVEL, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 5);
+            OfflineProcessingConfiguration.SetValNumber(MINIMUM_LOGGING_LEVEL, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), (int)LoggingLevel.Fatal);
         }
 
         private void UpdateConfigurationPropertyObjectWithExpandedState()
