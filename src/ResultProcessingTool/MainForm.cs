@@ -360,17 +360,17 @@ namespace ResultProcessingTool
             {
                 case CommandLineData.ProcessingOptionEnum.All:
                     {
-                        foreach (var conf in mProfilesCollection.Profiles)
+                        foreach (var profile in mProfilesCollection.Profiles)
                         {
-                            ActivateProfile(conf, ref data);
+                            ActivateProfile(profile, ref data);
                         }
                         goto default;
                     }
                 case CommandLineData.ProcessingOptionEnum.None:
                     {
-                        foreach (var conf in mProfilesCollection.Profiles)
+                        foreach (var profile in mProfilesCollection.Profiles)
                         {
-                            conf.Active = false;
+                            profile.Active = false;
                         }
                         goto default;
                     }
@@ -521,12 +521,12 @@ namespace ResultProcessingTool
                         IsInteractive = data.IsInteractive;
                         if (data.Errors)
                         {
-                            var strBld = new System.Text.StringBuilder();
-                            foreach (var errStr in data.ErrorStrings)
+                            var builder = new System.Text.StringBuilder();
+                            foreach (var error in data.ErrorStrings)
                             {
-                                strBld.AppendLine(errStr);
+                                builder.AppendLine(error);
                             }
-                            ShowCommandLineHelp(strBld.ToString());
+                            ShowCommandLineHelp(builder.ToString());
                         }
                         else if (data.ShowHelp)
                         {
@@ -613,20 +613,20 @@ namespace ResultProcessingTool
             }
             for (int i = 0; i < args.Length; ++i)
             {
-                var carg = args[i].Trim();
-                if (carg == "/?")
+                var argument = args[i].Trim();
+                if (argument == "/?")
                 {
                     data.ShowHelp = true;
                 }
-                else if (carg == "/tray")
+                else if (argument == "/tray")
                 {
                     data.TrayState = CommandLineData.TrayStateEnum.SendToTray;
                 }
-                else if (carg == SHOW_WINDOW_COMMAND_LINE_ARGUMENT)
+                else if (argument == SHOW_WINDOW_COMMAND_LINE_ARGUMENT)
                 {
                     data.TrayState = CommandLineData.TrayStateEnum.ShowWindow;
                 }
-                else if (carg == "/exit-when-done")
+                else if (argument == "/exit-when-done")
                 {
                     data.ExitWhenDone = true;
                     if (i + 1 < args.Length && !args[i + 1].StartsWith("/", StringComparison.OrdinalIgnoreCase))
@@ -648,21 +648,21 @@ namespace ResultProcessingTool
                         data.ExitWhenDoneTimer = 30;
                     }
                 }
-                else if (carg == "/quit")
+                else if (argument == "/quit")
                 {
                     data.Quit = true;
                     data.ShowSplashScreen = false;
                 }
-                else if (carg == "/process-files-missing-data")
+                else if (argument == "/process-files-missing-data")
                 {
                     data.DefaultForFilesMissingData = CommandLineData.DefaultForFilesMissingDataEnum.Process;
                 }
-                else if (carg == "/dont-process-files-missing-data")
+                else if (argument == "/dont-process-files-missing-data")
                 {
                     data.DefaultForFilesMissingData = CommandLineData.DefaultForFilesMissingDataEnum.DontProcess;
 
                 }
-                else if (carg == "/process-all-profiles")
+                else if (argument == "/process-all-profiles")
                 {
                     if (data.ProcessingOption == CommandLineData.ProcessingOptionEnum.NoOption)
                     {
@@ -673,7 +673,7 @@ namespace ResultProcessingTool
                         data.ProcessingOption = CommandLineData.ProcessingOptionEnum.Multiple;
                     }
                 }
-                else if (carg == "/process-no-profiles")
+                else if (argument == "/process-no-profiles")
                 {
                     if (data.ProcessingOption == CommandLineData.ProcessingOptionEnum.NoOption)
                     {
@@ -684,7 +684,7 @@ namespace ResultProcessingTool
                         data.ProcessingOption = CommandLineData.ProcessingOptionEnum.Multiple;
                     }
                 }
-                else if (carg == "/process-profiles")
+                else if (argument == "/process-profiles")
                 {
                     if (data.ProcessingOption == CommandLineData.ProcessingOptionEnum.NoOption)
                     {
@@ -697,7 +697,7 @@ namespace ResultProcessingTool
                     ParseProcessProfiles(args, i, ref data);
                     break;
                 }
-                else if (carg == "/process-files")
+                else if (argument == "/process-files")
                 {
                     if (data.ProcessingOption == CommandLineData.ProcessingOptionEnum.NoOption)
                     {
@@ -710,13 +710,13 @@ namespace ResultProcessingTool
                     ParseProcessFiles(args, i, ref data);
                     break;
                 }
-                else if (carg == "/shellopen")
+                else if (argument == "/shellopen")
                 {
                     data.ProcessingOption = CommandLineData.ProcessingOptionEnum.UserClick;
                     ++i;
                     data.UserClickedFile = args[i];
                 }
-                else if (carg == "/log-level")
+                else if (argument == "/log-level")
                 {
                     if (i + 1 < args.Length)
                     {
@@ -728,21 +728,21 @@ namespace ResultProcessingTool
                         data.ErrorStrings.Add(Utils.Translate("LOG_ERROR_NO_LOG_LEVEL_SPECIFIED"));
                     }
                 }
-                else if (carg == "/not-interactive")
+                else if (argument == "/not-interactive")
                 {
                     data.IsInteractive = false;
                 }
-                else if (carg == "/hide-splash-screen")
+                else if (argument == "/hide-splash-screen")
                 {
                     data.ShowSplashScreen = false;
                 }
-                else if (string.Compare(carg, "/WarnOnLoadingFeatureToggledFiles", StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(argument, "/WarnOnLoadingFeatureToggledFiles", StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     ORPUFeatureToggle.ShowWarningForFeatureToggle = true;
                 }
-                else if (carg.Length > 0)
+                else if (argument.Length > 0)
                 {
-                    data.ErrorStrings.Add(Utils.Translate("ERR_UNKNOWN_ARGUMENT", carg));
+                    data.ErrorStrings.Add(Utils.Translate("ERR_UNKNOWN_ARGUMENT", argument));
                 }
             }
             return data;
@@ -1597,9 +1597,9 @@ namespace ResultProcessingTool
             {
                 WaitResult waitResult;
                 EnqueueResult enqueueResult;
-                PropertyObject p = mEngine.NewPropertyObject(PropertyValueTypes.PropValType_String, false, "", 0);
-                p.SetValString("", 0, TESTING_STATE_READY);
-                queue.Enqueue(false, FullQueueOption.OverwriteFirst, p, false, -1, null, false, out waitResult, out enqueueResult);
+                PropertyObject readyState = mEngine.NewPropertyObject(PropertyValueTypes.PropValType_String, false, "", 0);
+                readyState.SetValString("", 0, TESTING_STATE_READY);
+                queue.Enqueue(false, FullQueueOption.OverwriteFirst, readyState, false, -1, null, false, out waitResult, out enqueueResult);
             }
         }
 
@@ -1671,10 +1671,10 @@ namespace ResultProcessingTool
                     PropertyObject[] profileSets = null;
                     TypeUsageList usageList;
                     var stream = dataObject.GetData(format) as MemoryStream;
-                    var chars = new byte[stream.Length];
-                    stream.Read(chars, 0, (int)stream.Length);
+                    var bytes = new byte[stream.Length];
+                    stream.Read(bytes, 0, (int)stream.Length);
                     var encoding = new UnicodeEncoding();
-                    var tsString = encoding.GetString(chars);
+                    var tsString = encoding.GetString(bytes);
                     profileSets = mEngine.UnserializeObjectsAndTypes(tsString, out usageList, 0,
                         TypeConflictHandlerTypes.ConflictHandler_Prompt);
 
@@ -1711,8 +1711,8 @@ namespace ResultProcessingTool
             var profileSet = mEngine.SerializeObjects(new[] { propObject }, 1);
             var profileFormat = DataFormats.GetFormat("Profile Binary");
             var encoding = new UnicodeEncoding();
-            var chars = encoding.GetBytes(profileSet);
-            var stream = new MemoryStream(chars);
+            var bytes = encoding.GetBytes(profileSet);
+            var stream = new MemoryStream(bytes);
             var clipboardData = new DataObject();
             clipboardData.SetData(profileFormat.Name, false, stream);
             Clipboard.SetDataObject(clipboardData);
@@ -1737,11 +1737,11 @@ namespace ResultProcessingTool
             {
                 return;
             }
-            var size = Width;
-            if (size > 402)
+            var width = Width;
+            if (width > 402)
             {
-                axStatusBar.Panes[StatusPane.DefaultCallbacksFile.ToString()].Width = (size - 400) / 2;
-                axStatusBar.Panes[StatusPane.CurrentlySelectedReport.ToString()].Width = (size - 400) / 2;
+                axStatusBar.Panes[StatusPane.DefaultCallbacksFile.ToString()].Width = (width - 400) / 2;
+                axStatusBar.Panes[StatusPane.CurrentlySelectedReport.ToString()].Width = (width - 400) / 2;
                 axStatusBar.Panes[StatusPane.EngineEnvironment.ToString()].Width = 200;
                 axStatusBar.Panes[StatusPane.ExitCountdown.ToString()].Width = 200;
             }
@@ -1795,18 +1795,18 @@ namespace ResultProcessingTool
         private void DeleteRawResultsFilesAfterNumberOfFiles(string directory)
         {
             var fileDates = GetRawResultsFilesWithLastWriteTime(directory);
-            using (var dates = (from k in fileDates.Keys
-                                orderby fileDates[k]
-                                select k).GetEnumerator())
+            using (var filesByDate = (from k in fileDates.Keys
+                                      orderby fileDates[k]
+                                      select k).GetEnumerator())
             {
                 for (int i = 0; i < fileDates.Count - NumberOfFilesToKeep; ++i)
                 {
-                    if (!dates.MoveNext())
+                    if (!filesByDate.MoveNext())
                     {
                         break;
                     }
-                    logger.Info("LOG_DELETING_RAW_RESULTS_FILE_MANY_FILES", dates.Current, NumberOfFilesToKeep);
-                    DeleteRawResultsFile(dates.Current);
+                    logger.Info("LOG_DELETING_RAW_RESULTS_FILE_MANY_FILES", filesByDate.Current, NumberOfFilesToKeep);
+                    DeleteRawResultsFile(filesByDate.Current);
                 }
             }
         }
@@ -1964,26 +1964,26 @@ namespace ResultProcessingTool
                 var outbox = profile.GetValString(PROFILE_OUTBOX, 0);
                 var activeOnStartup = profile.GetValBoolean(PROFILE_ACTIVE_ON_STARTUP, 0);
 
-                var deserialization = new DeserializationProfile(mEngine, profileName, profileGuid, inbox, outbox);
+                var newProfile = new DeserializationProfile(mEngine, profileName, profileGuid, inbox, outbox);
 
                 var callbacksFilePath = profile.GetValString(PROFILE_CALLBACKS_FILE_PATH, 0);
                 // pasting doesn't handle errors.
                 string errorOut;
                 if (CallbacksFile.ValidateCallbacksFilePath(mEngine, callbacksFilePath, out errorOut))
                 {
-                    deserialization.CallbacksFile = new CallbacksFile(mEngine, callbacksFilePath);
+                    newProfile.CallbacksFile = new CallbacksFile(mEngine, callbacksFilePath);
                 }
 
-                var proConfGuid = profile.GetValString(PROFILE_RESULT_PROCESSING_CONFIGURATION_ID, 0);
-                var proConf = Utils.GetConfigurationSetForGUID(proConfGuid);
-                if (proConf != null)
+                var configurationSetGuid = profile.GetValString(PROFILE_RESULT_PROCESSING_CONFIGURATION_ID, 0);
+                var configurationSet = Utils.GetConfigurationSetForGUID(configurationSetGuid);
+                if (configurationSet != null)
                 {
-                    deserialization.ResultProcessingConfigurationSet = proConf;
+                    newProfile.ResultProcessingConfigurationSet = configurationSet;
                 }
 
-                logger.Debug("LOG_READ_PROFILE_FROM_CLIPBOARD", deserialization.Name);
+                logger.Debug("LOG_READ_PROFILE_FROM_CLIPBOARD", newProfile.Name);
 
-                profiles.Add(deserialization);
+                profiles.Add(newProfile);
             }
             return profiles;
         }
@@ -2038,16 +2038,16 @@ namespace ResultProcessingTool
                         profilesWithBadCallbacksFile.Add(string.Format("{0}: {1}", newProfile.Name, errorOut));
                     }
 
-                    var proConfGuid = profile.GetValString(PROFILE_RESULT_PROCESSING_CONFIGURATION_ID, 0);
-                    var proConf = Utils.GetConfigurationSetForGUID(proConfGuid);
-                    if (proConf != null)
+                    var configurationSetGuid = profile.GetValString(PROFILE_RESULT_PROCESSING_CONFIGURATION_ID, 0);
+                    var configurationSet = Utils.GetConfigurationSetForGUID(configurationSetGuid);
+                    if (configurationSet != null)
                     {
-                        newProfile.ResultProcessingConfigurationSet = proConf;
+                        newProfile.ResultProcessingConfigurationSet = configurationSet;
                     }
                     else
                     {
                         profilesWithBadConfigurationGUID.Add(newProfile.Name);
-                        logger.Error("LOG_RESULT_PROCESSING_CONFIGURATION_SET_NOT_FOUND", newProfile, proConfGuid);
+                        logger.Error("LOG_RESULT_PROCESSING_CONFIGURATION_SET_NOT_FOUND", newProfile, configurationSetGuid);
                     }
 
                     if (activeOnStartup)
@@ -2423,12 +2423,12 @@ namespace ResultProcessingTool
             }
         }
 
-        private void OnProfileChanged(DeserializationProfile deserializationConfiguration)
+        private void OnProfileChanged(DeserializationProfile profile)
         {
             RefreshProfiles();
         }
 
-        private void OnProfilesChanged(ProfileCollection deserializationConfigurationCollection)
+        private void OnProfilesChanged(ProfileCollection profiles)
         {
             RefreshProfiles();
         }
@@ -2497,8 +2497,8 @@ namespace ResultProcessingTool
 
         private bool CleanupForClose()
         {
-            var numExecutionsNotComplete = axApplicationMgr.Executions.NumIncomplete > 0;
-            if (numExecutionsNotComplete && IsInteractive)
+            var anyExecutionsIncomplete = axApplicationMgr.Executions.NumIncomplete > 0;
+            if (anyExecutionsIncomplete && IsInteractive)
             {
                 var message = Utils.Translate("CONFIRM_SHUTDOWN");
                 DialogResult result = Utils.ShowWarningMessageBox(message, MessageBoxButtons.YesNo, MessageBoxDefaultButton.Button2);
@@ -3189,25 +3189,25 @@ namespace ResultProcessingTool
                     var matchCase = dialog.MatchCase;
                     var profileName = dialog.SearchInProfile;
 
-                    Func<string, string, bool> Comparer = null;
+                    Func<string, string, bool> comparer = null;
                     if (exactMatch)
                     {
-                        Comparer = (str1, str2) => { return str1 == str2; };
+                        comparer = (str1, str2) => { return str1 == str2; };
                     }
                     else
                     {
-                        Comparer = (str1, str2) => { return str1.Contains(str2); };
+                        comparer = (str1, str2) => { return str1.Contains(str2); };
                     }
 
-                    Func<string, string> Formatter = null;
+                    Func<string, string> formatter = null;
                     if (matchCase)
                     {
-                        Formatter = (str) => { return str; };
+                        formatter = (str) => { return str; };
                     }
                     else
                     {
                         textToFind = textToFind.ToLowerInvariant();
-                        Formatter = (str) => { return str.ToLowerInvariant(); };
+                        formatter = (str) => { return str.ToLowerInvariant(); };
                     }
 
                     bool found = false;
@@ -3215,14 +3215,14 @@ namespace ResultProcessingTool
                     {
                         case FindOption.FindByPath:
                             found = mProfilesControl.SelectFile(profileName,
-                                (fileName) => { return Comparer(fileName, textToFind); },
-                                LongPath.GetFileName, Formatter);
+                                (fileName) => { return comparer(fileName, textToFind); },
+                                LongPath.GetFileName, formatter);
                             break;
 
                         case FindOption.FindByTSRID:
                             found = mProfilesControl.SelectFile(profileName,
-                                (tsrId) => { return Comparer(tsrId, textToFind); },
-                                (path) => { return OfflineProcessingUtilities.GetRawResultsFileID(mEngine, path); }, Formatter);
+                                (tsrId) => { return comparer(tsrId, textToFind); },
+                                (path) => { return OfflineProcessingUtilities.GetRawResultsFileID(mEngine, path); }, formatter);
                             break;
                     }
                     if (!found)
@@ -3243,10 +3243,10 @@ namespace ResultProcessingTool
                 {
                     selectedProfile.Active = !selectedProfile.Active;
                 }
-                catch (Exception ae)
+                catch (Exception ex)
                 {
                     // activating may fail if don't have a proper inbox directory
-                    Utils.ShowErrorMessageBox(ae.Message, null);
+                    Utils.ShowErrorMessageBox(ex.Message, null);
                 }
             }
         }
