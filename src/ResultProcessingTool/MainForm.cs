@@ -43,7 +43,7 @@ namespace ResultProcessingTool
         private System.Windows.Forms.MenuItem fileMenu;
         private System.Windows.Forms.MenuItem helpMenu;
         private System.Windows.Forms.MenuItem aboutBoxItem;
-        private Localizer localizer;
+        private Localizer mLocalizer;
         private System.Windows.Forms.MenuItem minimizeToSystemTryMenuItem;
         private ColumnHeader unprocessedFileColumnHeader;
         private ColumnHeader fileDateTimeColumnHeader;
@@ -89,7 +89,7 @@ namespace ResultProcessingTool
         private const LongString PROFILE_OUTBOX = "ProfileOutbox";
         private const LongString PROFILE_INBOX = "ProfileInbox";
 
-        private Logger logger;
+        private Logger mLogger;
         private System.Windows.Forms.MenuItem exitWhenDoneMenuItem;
         private ContextMenuStrip mReportsComboBoxMenu;
         private ToolStripMenuItem mnuItemBrowseToFolder;
@@ -108,7 +108,7 @@ namespace ResultProcessingTool
         private ToolStripSeparator toolStripMenuItem1;
         private NotificationFlyout mFlyout;
 
-        private bool sessionEnding;
+        private bool mSessionEnding;
 
         public const string SHOW_WINDOW_COMMAND_LINE_ARGUMENT = "/show-window";
 
@@ -201,7 +201,7 @@ namespace ResultProcessingTool
             get { return mIsInTray; }
             set
             {
-                logger.Debug("Entering IsInTray");
+                mLogger.Debug("Entering IsInTray");
                 mIsInTray = value;
                 Visible = !mIsInTray;
                 ShowInTaskbar = !mIsInTray;
@@ -218,7 +218,7 @@ namespace ResultProcessingTool
                     Activate();
                     BringToFront();
                 }
-                logger.Debug("Exiting IsInTray");
+                mLogger.Debug("Exiting IsInTray");
             }
         }
 
@@ -403,7 +403,7 @@ namespace ResultProcessingTool
                             }
                             catch (Exception e)
                             {
-                                logger.Error("LOG_ERROR_MOVING_FILE_TO_INBOX", file, profile.Name, e.Message);
+                                mLogger.Error("LOG_ERROR_MOVING_FILE_TO_INBOX", file, profile.Name, e.Message);
                                 data.ErrorStrings.Add(Utils.Translate("ERR_MOVING_FILE_TO_INBOX", file, profile.Name));
                             }
                         }
@@ -453,7 +453,7 @@ namespace ResultProcessingTool
                             var title = Utils.Translate("ERR_OPENING_FROM_SHELL_TITLE");
                             var message = Utils.Translate("ERR_OPENING_FROM_SHELL", data.UserClickedFile, ex.Message);
                             ShowTrayNotificationDoNotTranslate(title, message, ToolTipIcon.Error);
-                            logger.Error("LOG_ERROR_MOVING_FILE_TO_INBOX_FROM_SHELL", data.UserClickedFile, ex.Message);
+                            mLogger.Error("LOG_ERROR_MOVING_FILE_TO_INBOX_FROM_SHELL", data.UserClickedFile, ex.Message);
                         }
                         goto default;
                     }
@@ -473,7 +473,7 @@ namespace ResultProcessingTool
                                     }
                                     else
                                     {
-                                        logger.Warn("LOG_TRAY_STATE_NOT_ON_FIRST_LAUNCH");
+                                        mLogger.Warn("LOG_TRAY_STATE_NOT_ON_FIRST_LAUNCH");
                                     }
                                     break;
                                 }
@@ -510,12 +510,12 @@ namespace ResultProcessingTool
                             try
                             {
                                 int logLevel = int.Parse(data.LogLevel);
-                                logger.MinimumLoggingLevel = Logger.LoggingLevelFromInt(logLevel);
+                                mLogger.MinimumLoggingLevel = Logger.LoggingLevelFromInt(logLevel);
                             }
                             catch
                             {
                                 LoggingLevel level = Logger.LoggingLevelFromString(data.LogLevel);
-                                logger.MinimumLoggingLevel = level;
+                                mLogger.MinimumLoggingLevel = level;
                             }
                         }
                         IsInteractive = data.IsInteractive;
@@ -548,7 +548,7 @@ namespace ResultProcessingTool
                             }
                             else
                             {
-                                logger.Warn("LOG_EXIT_WHEN_DONE_NOT_ON_FIRST_LAUNCH");
+                                mLogger.Warn("LOG_EXIT_WHEN_DONE_NOT_ON_FIRST_LAUNCH");
                             }
                         }
                         break;
@@ -586,7 +586,7 @@ namespace ResultProcessingTool
                 args[i].Trim();
             }
 
-            logger.Info("LOG_RECEIVED_COMMAND_LINE_ARGS", string.Join(",", args));
+            mLogger.Info("LOG_RECEIVED_COMMAND_LINE_ARGS", string.Join(",", args));
             data.FirstLaunch = firstLaunch;
             if (!firstLaunch)
             {
@@ -778,10 +778,10 @@ namespace ResultProcessingTool
 
                 Utils = new OfflineProcessingUtilities(mEngine);
 
-                logger = Logger.GetInstance();
+                mLogger = Logger.GetInstance();
 
                 logMessageHandler = new OfflineProcessingUtilityProfilesControl.LogMessageHandler();
-                logger.AddHandler(logMessageHandler);
+                mLogger.AddHandler(logMessageHandler);
 
                 var commandLineData = ParseCommandLine(args, true);
                 if (commandLineData.ShowSplashScreen)
@@ -799,10 +799,10 @@ namespace ResultProcessingTool
                 mEngine.StationOptions.EnableUserPrivilegeChecking = false;
                 mEngine.LoadTypePaletteFilesEx(TypeConflictHandlerTypes.ConflictHandler_Prompt, 1);
 
-                localizer = new Localizer(mEngine, axApplicationMgr);
-                localizer.LocalizeForm(this, "RESULTS_SERIALIZER", true);
-                localizer.LocalizeNotifyIcon(mNotifyIcon, "RESULTS_SERIALIZER");
-                localizer.LocalizeContextMenu(mReportsComboBoxMenu, "RESULTS_SERIALIZER");
+                mLocalizer = new Localizer(mEngine, axApplicationMgr);
+                mLocalizer.LocalizeForm(this, "RESULTS_SERIALIZER", true);
+                mLocalizer.LocalizeNotifyIcon(mNotifyIcon, "RESULTS_SERIALIZER");
+                mLocalizer.LocalizeContextMenu(mReportsComboBoxMenu, "RESULTS_SERIALIZER");
 
                 mReportsToolTip.SetToolTip(mNextWithChanges, Utils.Translate("NEXT_WITH_CHANGES_TOOLTIP"));
                 mReportsToolTip.SetToolTip(mNextButton, Utils.Translate("NEXT_TOOLTIP"));
@@ -878,15 +878,15 @@ namespace ResultProcessingTool
                     RefreshProfilesControl();
                     UpdateExpandedStateFromConfiguration();
                     ShowFirstReportIfNotAlreadyShown();
-                    // Process the command line now since m_profilesCollection needed by DoCommandLineData
+                    // Process the command line now since mProfilesCollection needed by DoCommandLineData
                     DoCommandLineData(ref commandLineData);
 
                     // Initialize tray state now, so that command line data is already processed.
                     IsInTray = TrayStateInLoad;
 
-                    logger.Debug("LOG_READ_CONFIGURATION", mProfilesCollection.DefaultCallbacksFile.Path, DeleteFilesOption,
+                    mLogger.Debug("LOG_READ_CONFIGURATION", mProfilesCollection.DefaultCallbacksFile.Path, DeleteFilesOption,
                         NumberOfDaysForDelete, NumberOfFilesToKeep, MaximumConcurrency,
-                        NumberOfReportsToShow, logger.MinimumLoggingLevel);
+                        NumberOfReportsToShow, mLogger.MinimumLoggingLevel);
                 
                     RefreshProfilesControl();
                 
@@ -912,7 +912,7 @@ namespace ResultProcessingTool
                     MessageBox.Show(this, ex.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                     try
                     {
-                        logger.Fatal("LOG_ERROR_COULD_NOT_START_OPU", ex.Message);
+                        mLogger.Fatal("LOG_ERROR_COULD_NOT_START_OPU", ex.Message);
                     }
                     catch { }
                     Application.Exit();
@@ -1631,7 +1631,7 @@ namespace ResultProcessingTool
             }
             catch (Exception ex)
             {
-                logger.Error("LOG_ERROR_OPENING_CONFIG_DIALOG", ex.Message);
+                mLogger.Error("LOG_ERROR_OPENING_CONFIG_DIALOG", ex.Message);
                 Utils.ShowErrorMessageBox(Utils.Translate("ERR_OPENING_CONFIGURATION_DIALOG", ex.Message), null);
             }
         }
@@ -1787,7 +1787,7 @@ namespace ResultProcessingTool
                                 select f;
             foreach (var file in filesToDelete)
             {
-                logger.Info("LOG_DELETING_RAW_RESULTS_FILE_OLD", file, NumberOfDaysForDelete);
+                mLogger.Info("LOG_DELETING_RAW_RESULTS_FILE_OLD", file, NumberOfDaysForDelete);
                 DeleteRawResultsFile(file);
             }
         }
@@ -1805,7 +1805,7 @@ namespace ResultProcessingTool
                     {
                         break;
                     }
-                    logger.Info("LOG_DELETING_RAW_RESULTS_FILE_MANY_FILES", filesByDate.Current, NumberOfFilesToKeep);
+                    mLogger.Info("LOG_DELETING_RAW_RESULTS_FILE_MANY_FILES", filesByDate.Current, NumberOfFilesToKeep);
                     DeleteRawResultsFile(filesByDate.Current);
                 }
             }
@@ -1818,7 +1818,7 @@ namespace ResultProcessingTool
             {
                 if (DeserializationProfile.IsResultsFile(file))
                 {
-                    logger.Info("LOG_DELETING_RAW_RESULTS_FILE", file, NumberOfFilesToKeep);
+                    mLogger.Info("LOG_DELETING_RAW_RESULTS_FILE", file, NumberOfFilesToKeep);
                     DeleteRawResultsFile(file);
                 }
             }
@@ -1981,7 +1981,7 @@ namespace ResultProcessingTool
                     newProfile.ResultProcessingConfigurationSet = configurationSet;
                 }
 
-                logger.Debug("LOG_READ_PROFILE_FROM_CLIPBOARD", newProfile.Name);
+                mLogger.Debug("LOG_READ_PROFILE_FROM_CLIPBOARD", newProfile.Name);
 
                 profiles.Add(newProfile);
             }
@@ -2047,7 +2047,7 @@ namespace ResultProcessingTool
                     else
                     {
                         profilesWithBadConfigurationGUID.Add(newProfile.Name);
-                        logger.Error("LOG_RESULT_PROCESSING_CONFIGURATION_SET_NOT_FOUND", newProfile, configurationSetGuid);
+                        mLogger.Error("LOG_RESULT_PROCESSING_CONFIGURATION_SET_NOT_FOUND", newProfile, configurationSetGuid);
                     }
 
                     if (activeOnStartup)
@@ -2062,7 +2062,7 @@ namespace ResultProcessingTool
                         }
                     }
 
-                    logger.Debug("LOG_READ_PROFILE", newProfile.Name);
+                    mLogger.Debug("LOG_READ_PROFILE", newProfile.Name);
                 }
                 catch (Exception e)
                 {
@@ -2075,7 +2075,7 @@ namespace ResultProcessingTool
                     {
                         profilesWithErrorsNames.Add(new KeyValuePair<string, string>(profileName, e.Message));
                     }
-                    logger.Error("LOG_ERROR_READING_PROFILE", e.Message);
+                    mLogger.Error("LOG_ERROR_READING_PROFILE", e.Message);
                 }
             }
 
@@ -2150,7 +2150,7 @@ namespace ResultProcessingTool
             NumberOfReportsToShow = (int)OfflineProcessingConfiguration.GetValNumber(REPORTS_SHOWN, 0);
 
             var logInt = (int)OfflineProcessingConfiguration.GetValNumber(MINIMUM_LOGGING_LEVEL, 0);
-            logger.MinimumLoggingLevel = (LoggingLevel)Enum.ToObject(typeof(LoggingLevel), logInt);
+            mLogger.MinimumLoggingLevel = (LoggingLevel)Enum.ToObject(typeof(LoggingLevel), logInt);
         }
 
         // Returns null if problem happens while reading configuration file.
@@ -2167,7 +2167,7 @@ namespace ResultProcessingTool
                 {
                     return configFile;
                 }
-                logger.Debug("LOG_READING_CONFIGURATION", configFile.Path);
+                mLogger.Debug("LOG_READING_CONFIGURATION", configFile.Path);
                 bool success = configFile.ReadFile(TypeConflictHandlerTypes.ConflictHandler_AutoResolve);
                 if (success)
                 {
@@ -2182,7 +2182,7 @@ namespace ResultProcessingTool
             }
             catch (Exception ex)
             {
-                logger.Error("LOG_ERROR_READING_CONFIGURATION", ex.Message);
+                mLogger.Error("LOG_ERROR_READING_CONFIGURATION", ex.Message);
                 return null;
             }
         }
@@ -2200,7 +2200,7 @@ namespace ResultProcessingTool
             catch (Exception ex)
             {
                 var details = Utils.Translate("ERR_COULD_NOT_READ_CONFIGURATION");
-                logger.Error("LOG_ERROR_COULD_NOT_READ_CONFIGURATION", ex.Message);
+                mLogger.Error("LOG_ERROR_COULD_NOT_READ_CONFIGURATION", ex.Message);
                 Utils.ShowErrorMessageBox(details, null);
             }
             OfflineProcessingConfiguration.SetValString(DEFAULT_CALLBACKS_FILE_PATH, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), "");
@@ -2224,7 +2224,7 @@ namespace ResultProcessingTool
             {
                 // Expanded state is not very important data and failing to save it 
                 // should not disturb users
-                logger.Error("LOG_ERROR_EXPANSION_STATE_COULD_NOT_BE_SAVED", ex.Message);
+                mLogger.Error("LOG_ERROR_EXPANSION_STATE_COULD_NOT_BE_SAVED", ex.Message);
             }
         }
 
@@ -2265,7 +2265,7 @@ namespace ResultProcessingTool
 
             PropertyObjectFile configFile = ReadConfigurationPropertyObjectFile();
             configFile.Data.SetPropertyObject(CONFIGURATION_PROPERTY_OBJECT_LOOKUP_STRING, (int)PropertyOptions.PropOption_InsertIfMissing, OfflineProcessingConfiguration.Clone("", 0));
-            logger.Debug("LOG_WRITING_CONFIGURATION", configFile.Path);
+            mLogger.Debug("LOG_WRITING_CONFIGURATION", configFile.Path);
             configFile.TypeUsageList.AddUsedTypes(configFile.Data);
             configFile.WriteFile(WriteFileFormat.WriteFileFormat_Ini);
             return true;
@@ -2275,7 +2275,7 @@ namespace ResultProcessingTool
         {
             try
             {
-                logger.Info("LOG_SHOW_REPORT", reportPath);
+                mLogger.Info("LOG_SHOW_REPORT", reportPath);
                 // add before "already exists" check, because this method could be entered with 
                 // the same report twice, and it will get removed although it exists
                 AddReportToBindingSourceIfDoesNotExist(reportPath);
@@ -2448,7 +2448,7 @@ namespace ResultProcessingTool
             switch (m.Msg)
             {
                 case WM_QUERYENDSESSION:
-                    sessionEnding = true;
+                    mSessionEnding = true;
                     Application.Exit();
                     break;
             }
@@ -2837,7 +2837,7 @@ namespace ResultProcessingTool
                 dialog.NumberOfDaysForDelete = NumberOfDaysForDelete;
                 dialog.MaximumConcurrency = MaximumConcurrency;
                 dialog.NumberOfReportsToShow = NumberOfReportsToShow;
-                dialog.MinimumLoggingLevel = logger.MinimumLoggingLevel;
+                dialog.MinimumLoggingLevel = mLogger.MinimumLoggingLevel;
 
                 dialog.ShowDialog();
                 if (dialog.DialogResult == DialogResult.OK)
@@ -2861,7 +2861,7 @@ namespace ResultProcessingTool
                     NumberOfReportsToShow = dialog.NumberOfReportsToShow;
 
                     OfflineProcessingConfiguration.SetValNumber(MINIMUM_LOGGING_LEVEL, (int)PropertyOptions.PropOption_InsertIfMissing, (int)dialog.MinimumLoggingLevel);
-                    logger.MinimumLoggingLevel = dialog.MinimumLoggingLevel;
+                    mLogger.MinimumLoggingLevel = dialog.MinimumLoggingLevel;
                 }
             }
         }
@@ -3133,7 +3133,7 @@ namespace ResultProcessingTool
 
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (!sessionEnding)
+            if (!mSessionEnding)
             {
                 if (!axApplicationMgr.Shutdown())
                 {
@@ -3143,7 +3143,7 @@ namespace ResultProcessingTool
                 // since we will not quit yet, it must still be possible for 
                 // the user to display and reset localization strings in any
                 // open dialogs, therefore we cannot dispose right away
-                localizer = null;
+                mLocalizer = null;
             }
         }
 
