@@ -43,7 +43,7 @@ namespace ResultProcessingTool
         private System.Windows.Forms.MenuItem fileMenu;
         private System.Windows.Forms.MenuItem helpMenu;
         private System.Windows.Forms.MenuItem aboutBoxItem;
-        private Localizer localizer;
+        private Localizer mLocalizer;
         private System.Windows.Forms.MenuItem minimizeToSystemTryMenuItem;
         private ColumnHeader unprocessedFileColumnHeader;
         private ColumnHeader fileDateTimeColumnHeader;
@@ -89,7 +89,7 @@ namespace ResultProcessingTool
         private const LongString PROFILE_OUTBOX = "ProfileOutbox";
         private const LongString PROFILE_INBOX = "ProfileInbox";
 
-        private Logger logger;
+        private Logger mLogger;
         private System.Windows.Forms.MenuItem exitWhenDoneMenuItem;
         private ContextMenuStrip mReportsComboBoxMenu;
         private ToolStripMenuItem mnuItemBrowseToFolder;
@@ -108,7 +108,7 @@ namespace ResultProcessingTool
         private ToolStripSeparator toolStripMenuItem1;
         private NotificationFlyout mFlyout;
 
-        private bool sessionEnding;
+        private bool mSessionEnding;
 
         public const string SHOW_WINDOW_COMMAND_LINE_ARGUMENT = "/show-window";
 
@@ -201,7 +201,7 @@ namespace ResultProcessingTool
             get { return mIsInTray; }
             set
             {
-                logger.Debug("Entering IsInTray");
+                mLogger.Debug("Entering IsInTray");
                 mIsInTray = value;
                 Visible = !mIsInTray;
                 ShowInTaskbar = !mIsInTray;
@@ -218,7 +218,7 @@ namespace ResultProcessingTool
                     Activate();
                     BringToFront();
                 }
-                logger.Debug("Exiting IsInTray");
+                mLogger.Debug("Exiting IsInTray");
             }
         }
 
@@ -360,17 +360,17 @@ namespace ResultProcessingTool
             {
                 case CommandLineData.ProcessingOptionEnum.All:
                     {
-                        foreach (var conf in mProfilesCollection.Profiles)
+                        foreach (var profile in mProfilesCollection.Profiles)
                         {
-                            ActivateProfile(conf, ref data);
+                            ActivateProfile(profile, ref data);
                         }
                         goto default;
                     }
                 case CommandLineData.ProcessingOptionEnum.None:
                     {
-                        foreach (var conf in mProfilesCollection.Profiles)
+                        foreach (var profile in mProfilesCollection.Profiles)
                         {
-                            conf.Active = false;
+                            profile.Active = false;
                         }
                         goto default;
                     }
@@ -380,7 +380,7 @@ namespace ResultProcessingTool
                         {
                             // ignore return value.
                             DeserializationProfile profile;
-                            var activated = ActivateProfile(profileName, ref data, out profile);
+                            ActivateProfile(profileName, ref data, out profile);
                         }
                         goto default;
                     }
@@ -403,7 +403,7 @@ namespace ResultProcessingTool
                             }
                             catch (Exception e)
                             {
-                                logger.Error("LOG_ERROR_MOVING_FILE_TO_INBOX", file, profile.Name, e.Message);
+                                mLogger.Error("LOG_ERROR_MOVING_FILE_TO_INBOX", file, profile.Name, e.Message);
                                 data.ErrorStrings.Add(Utils.Translate("ERR_MOVING_FILE_TO_INBOX", file, profile.Name));
                             }
                         }
@@ -453,7 +453,7 @@ namespace ResultProcessingTool
                             var title = Utils.Translate("ERR_OPENING_FROM_SHELL_TITLE");
                             var message = Utils.Translate("ERR_OPENING_FROM_SHELL", data.UserClickedFile, ex.Message);
                             ShowTrayNotificationDoNotTranslate(title, message, ToolTipIcon.Error);
-                            logger.Error("LOG_ERROR_MOVING_FILE_TO_INBOX_FROM_SHELL", data.UserClickedFile, ex.Message);
+                            mLogger.Error("LOG_ERROR_MOVING_FILE_TO_INBOX_FROM_SHELL", data.UserClickedFile, ex.Message);
                         }
                         goto default;
                     }
@@ -473,7 +473,7 @@ namespace ResultProcessingTool
                                     }
                                     else
                                     {
-                                        logger.Warn("LOG_TRAY_STATE_NOT_ON_FIRST_LAUNCH");
+                                        mLogger.Warn("LOG_TRAY_STATE_NOT_ON_FIRST_LAUNCH");
                                     }
                                     break;
                                 }
@@ -510,23 +510,23 @@ namespace ResultProcessingTool
                             try
                             {
                                 int logLevel = int.Parse(data.LogLevel);
-                                logger.MinimumLoggingLevel = Logger.LoggingLevelFromInt(logLevel);
+                                mLogger.MinimumLoggingLevel = Logger.LoggingLevelFromInt(logLevel);
                             }
                             catch
                             {
                                 LoggingLevel level = Logger.LoggingLevelFromString(data.LogLevel);
-                                logger.MinimumLoggingLevel = level;
+                                mLogger.MinimumLoggingLevel = level;
                             }
                         }
                         IsInteractive = data.IsInteractive;
                         if (data.Errors)
                         {
-                            var strBld = new System.Text.StringBuilder();
-                            foreach (var errStr in data.ErrorStrings)
+                            var builder = new System.Text.StringBuilder();
+                            foreach (var error in data.ErrorStrings)
                             {
-                                strBld.AppendLine(errStr);
+                                builder.AppendLine(error);
                             }
-                            ShowCommandLineHelp(strBld.ToString());
+                            ShowCommandLineHelp(builder.ToString());
                         }
                         else if (data.ShowHelp)
                         {
@@ -548,7 +548,7 @@ namespace ResultProcessingTool
                             }
                             else
                             {
-                                logger.Warn("LOG_EXIT_WHEN_DONE_NOT_ON_FIRST_LAUNCH");
+                                mLogger.Warn("LOG_EXIT_WHEN_DONE_NOT_ON_FIRST_LAUNCH");
                             }
                         }
                         break;
@@ -586,7 +586,7 @@ namespace ResultProcessingTool
                 args[i].Trim();
             }
 
-            logger.Info("LOG_RECEIVED_COMMAND_LINE_ARGS", string.Join(",", args));
+            mLogger.Info("LOG_RECEIVED_COMMAND_LINE_ARGS", string.Join(",", args));
             data.FirstLaunch = firstLaunch;
             if (!firstLaunch)
             {
@@ -613,20 +613,20 @@ namespace ResultProcessingTool
             }
             for (int i = 0; i < args.Length; ++i)
             {
-                var carg = args[i].Trim();
-                if (carg == "/?")
+                var argument = args[i].Trim();
+                if (argument == "/?")
                 {
                     data.ShowHelp = true;
                 }
-                else if (carg == "/tray")
+                else if (argument == "/tray")
                 {
                     data.TrayState = CommandLineData.TrayStateEnum.SendToTray;
                 }
-                else if (carg == SHOW_WINDOW_COMMAND_LINE_ARGUMENT)
+                else if (argument == SHOW_WINDOW_COMMAND_LINE_ARGUMENT)
                 {
                     data.TrayState = CommandLineData.TrayStateEnum.ShowWindow;
                 }
-                else if (carg == "/exit-when-done")
+                else if (argument == "/exit-when-done")
                 {
                     data.ExitWhenDone = true;
                     if (i + 1 < args.Length && !args[i + 1].StartsWith("/", StringComparison.OrdinalIgnoreCase))
@@ -648,21 +648,21 @@ namespace ResultProcessingTool
                         data.ExitWhenDoneTimer = 30;
                     }
                 }
-                else if (carg == "/quit")
+                else if (argument == "/quit")
                 {
                     data.Quit = true;
                     data.ShowSplashScreen = false;
                 }
-                else if (carg == "/process-files-missing-data")
+                else if (argument == "/process-files-missing-data")
                 {
                     data.DefaultForFilesMissingData = CommandLineData.DefaultForFilesMissingDataEnum.Process;
                 }
-                else if (carg == "/dont-process-files-missing-data")
+                else if (argument == "/dont-process-files-missing-data")
                 {
                     data.DefaultForFilesMissingData = CommandLineData.DefaultForFilesMissingDataEnum.DontProcess;
 
                 }
-                else if (carg == "/process-all-profiles")
+                else if (argument == "/process-all-profiles")
                 {
                     if (data.ProcessingOption == CommandLineData.ProcessingOptionEnum.NoOption)
                     {
@@ -673,7 +673,7 @@ namespace ResultProcessingTool
                         data.ProcessingOption = CommandLineData.ProcessingOptionEnum.Multiple;
                     }
                 }
-                else if (carg == "/process-no-profiles")
+                else if (argument == "/process-no-profiles")
                 {
                     if (data.ProcessingOption == CommandLineData.ProcessingOptionEnum.NoOption)
                     {
@@ -684,7 +684,7 @@ namespace ResultProcessingTool
                         data.ProcessingOption = CommandLineData.ProcessingOptionEnum.Multiple;
                     }
                 }
-                else if (carg == "/process-profiles")
+                else if (argument == "/process-profiles")
                 {
                     if (data.ProcessingOption == CommandLineData.ProcessingOptionEnum.NoOption)
                     {
@@ -697,7 +697,7 @@ namespace ResultProcessingTool
                     ParseProcessProfiles(args, i, ref data);
                     break;
                 }
-                else if (carg == "/process-files")
+                else if (argument == "/process-files")
                 {
                     if (data.ProcessingOption == CommandLineData.ProcessingOptionEnum.NoOption)
                     {
@@ -710,13 +710,13 @@ namespace ResultProcessingTool
                     ParseProcessFiles(args, i, ref data);
                     break;
                 }
-                else if (carg == "/shellopen")
+                else if (argument == "/shellopen")
                 {
                     data.ProcessingOption = CommandLineData.ProcessingOptionEnum.UserClick;
                     ++i;
                     data.UserClickedFile = args[i];
                 }
-                else if (carg == "/log-level")
+                else if (argument == "/log-level")
                 {
                     if (i + 1 < args.Length)
                     {
@@ -728,21 +728,21 @@ namespace ResultProcessingTool
                         data.ErrorStrings.Add(Utils.Translate("LOG_ERROR_NO_LOG_LEVEL_SPECIFIED"));
                     }
                 }
-                else if (carg == "/not-interactive")
+                else if (argument == "/not-interactive")
                 {
                     data.IsInteractive = false;
                 }
-                else if (carg == "/hide-splash-screen")
+                else if (argument == "/hide-splash-screen")
                 {
                     data.ShowSplashScreen = false;
                 }
-                else if (string.Compare(carg, "/WarnOnLoadingFeatureToggledFiles", StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(argument, "/WarnOnLoadingFeatureToggledFiles", StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     ORPUFeatureToggle.ShowWarningForFeatureToggle = true;
                 }
-                else if (carg.Length > 0)
+                else if (argument.Length > 0)
                 {
-                    data.ErrorStrings.Add(Utils.Translate("ERR_UNKNOWN_ARGUMENT", carg));
+                    data.ErrorStrings.Add(Utils.Translate("ERR_UNKNOWN_ARGUMENT", argument));
                 }
             }
             return data;
@@ -778,10 +778,10 @@ namespace ResultProcessingTool
 
                 Utils = new OfflineProcessingUtilities(mEngine);
 
-                logger = Logger.GetInstance();
+                mLogger = Logger.GetInstance();
 
                 logMessageHandler = new OfflineProcessingUtilityProfilesControl.LogMessageHandler();
-                logger.AddHandler(logMessageHandler);
+                mLogger.AddHandler(logMessageHandler);
 
                 var commandLineData = ParseCommandLine(args, true);
                 if (commandLineData.ShowSplashScreen)
@@ -799,10 +799,10 @@ namespace ResultProcessingTool
                 mEngine.StationOptions.EnableUserPrivilegeChecking = false;
                 mEngine.LoadTypePaletteFilesEx(TypeConflictHandlerTypes.ConflictHandler_Prompt, 1);
 
-                localizer = new Localizer(mEngine, axApplicationMgr);
-                localizer.LocalizeForm(this, "RESULTS_SERIALIZER", true);
-                localizer.LocalizeNotifyIcon(mNotifyIcon, "RESULTS_SERIALIZER");
-                localizer.LocalizeContextMenu(mReportsComboBoxMenu, "RESULTS_SERIALIZER");
+                mLocalizer = new Localizer(mEngine, axApplicationMgr);
+                mLocalizer.LocalizeForm(this, "RESULTS_SERIALIZER", true);
+                mLocalizer.LocalizeNotifyIcon(mNotifyIcon, "RESULTS_SERIALIZER");
+                mLocalizer.LocalizeContextMenu(mReportsComboBoxMenu, "RESULTS_SERIALIZER");
 
                 mReportsToolTip.SetToolTip(mNextWithChanges, Utils.Translate("NEXT_WITH_CHANGES_TOOLTIP"));
                 mReportsToolTip.SetToolTip(mNextButton, Utils.Translate("NEXT_TOOLTIP"));
@@ -878,15 +878,15 @@ namespace ResultProcessingTool
                     RefreshProfilesControl();
                     UpdateExpandedStateFromConfiguration();
                     ShowFirstReportIfNotAlreadyShown();
-                    // Process the command line now since m_profilesCollection needed by DoCommandLineData
+                    // Process the command line now since mProfilesCollection needed by DoCommandLineData
                     DoCommandLineData(ref commandLineData);
 
                     // Initialize tray state now, so that command line data is already processed.
                     IsInTray = TrayStateInLoad;
 
-                    logger.Debug("LOG_READ_CONFIGURATION", mProfilesCollection.DefaultCallbacksFile.Path, DeleteFilesOption,
+                    mLogger.Debug("LOG_READ_CONFIGURATION", mProfilesCollection.DefaultCallbacksFile.Path, DeleteFilesOption,
                         NumberOfDaysForDelete, NumberOfFilesToKeep, MaximumConcurrency,
-                        NumberOfReportsToShow, logger.MinimumLoggingLevel);
+                        NumberOfReportsToShow, mLogger.MinimumLoggingLevel);
                 
                     RefreshProfilesControl();
                 
@@ -912,7 +912,7 @@ namespace ResultProcessingTool
                     MessageBox.Show(this, ex.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                     try
                     {
-                        logger.Fatal("LOG_ERROR_COULD_NOT_START_OPU", ex.Message);
+                        mLogger.Fatal("LOG_ERROR_COULD_NOT_START_OPU", ex.Message);
                     }
                     catch { }
                     Application.Exit();
@@ -1597,9 +1597,9 @@ namespace ResultProcessingTool
             {
                 WaitResult waitResult;
                 EnqueueResult enqueueResult;
-                PropertyObject p = mEngine.NewPropertyObject(PropertyValueTypes.PropValType_String, false, "", 0);
-                p.SetValString("", 0, TESTING_STATE_READY);
-                queue.Enqueue(false, FullQueueOption.OverwriteFirst, p, false, -1, null, false, out waitResult, out enqueueResult);
+                PropertyObject readyState = mEngine.NewPropertyObject(PropertyValueTypes.PropValType_String, false, "", 0);
+                readyState.SetValString("", 0, TESTING_STATE_READY);
+                queue.Enqueue(false, FullQueueOption.OverwriteFirst, readyState, false, -1, null, false, out waitResult, out enqueueResult);
             }
         }
 
@@ -1631,7 +1631,7 @@ namespace ResultProcessingTool
             }
             catch (Exception ex)
             {
-                logger.Error("LOG_ERROR_OPENING_CONFIG_DIALOG", ex.Message);
+                mLogger.Error("LOG_ERROR_OPENING_CONFIG_DIALOG", ex.Message);
                 Utils.ShowErrorMessageBox(Utils.Translate("ERR_OPENING_CONFIGURATION_DIALOG", ex.Message), null);
             }
         }
@@ -1671,10 +1671,10 @@ namespace ResultProcessingTool
                     PropertyObject[] profileSets = null;
                     TypeUsageList usageList;
                     var stream = dataObject.GetData(format) as MemoryStream;
-                    var chars = new byte[stream.Length];
-                    stream.Read(chars, 0, (int)stream.Length);
+                    var bytes = new byte[stream.Length];
+                    stream.Read(bytes, 0, (int)stream.Length);
                     var encoding = new UnicodeEncoding();
-                    var tsString = encoding.GetString(chars);
+                    var tsString = encoding.GetString(bytes);
                     profileSets = mEngine.UnserializeObjectsAndTypes(tsString, out usageList, 0,
                         TypeConflictHandlerTypes.ConflictHandler_Prompt);
 
@@ -1711,8 +1711,8 @@ namespace ResultProcessingTool
             var profileSet = mEngine.SerializeObjects(new[] { propObject }, 1);
             var profileFormat = DataFormats.GetFormat("Profile Binary");
             var encoding = new UnicodeEncoding();
-            var chars = encoding.GetBytes(profileSet);
-            var stream = new MemoryStream(chars);
+            var bytes = encoding.GetBytes(profileSet);
+            var stream = new MemoryStream(bytes);
             var clipboardData = new DataObject();
             clipboardData.SetData(profileFormat.Name, false, stream);
             Clipboard.SetDataObject(clipboardData);
@@ -1737,11 +1737,11 @@ namespace ResultProcessingTool
             {
                 return;
             }
-            var size = Width;
-            if (size > 402)
+            var width = Width;
+            if (width > 402)
             {
-                axStatusBar.Panes[StatusPane.DefaultCallbacksFile.ToString()].Width = (size - 400) / 2;
-                axStatusBar.Panes[StatusPane.CurrentlySelectedReport.ToString()].Width = (size - 400) / 2;
+                axStatusBar.Panes[StatusPane.DefaultCallbacksFile.ToString()].Width = (width - 400) / 2;
+                axStatusBar.Panes[StatusPane.CurrentlySelectedReport.ToString()].Width = (width - 400) / 2;
                 axStatusBar.Panes[StatusPane.EngineEnvironment.ToString()].Width = 200;
                 axStatusBar.Panes[StatusPane.ExitCountdown.ToString()].Width = 200;
             }
@@ -1787,7 +1787,7 @@ namespace ResultProcessingTool
                                 select f;
             foreach (var file in filesToDelete)
             {
-                logger.Info("LOG_DELETING_RAW_RESULTS_FILE_OLD", file, NumberOfDaysForDelete);
+                mLogger.Info("LOG_DELETING_RAW_RESULTS_FILE_OLD", file, NumberOfDaysForDelete);
                 DeleteRawResultsFile(file);
             }
         }
@@ -1795,18 +1795,18 @@ namespace ResultProcessingTool
         private void DeleteRawResultsFilesAfterNumberOfFiles(string directory)
         {
             var fileDates = GetRawResultsFilesWithLastWriteTime(directory);
-            using (var dates = (from k in fileDates.Keys
-                                orderby fileDates[k]
-                                select k).GetEnumerator())
+            using (var filesByDate = (from k in fileDates.Keys
+                                      orderby fileDates[k]
+                                      select k).GetEnumerator())
             {
                 for (int i = 0; i < fileDates.Count - NumberOfFilesToKeep; ++i)
                 {
-                    if (!dates.MoveNext())
+                    if (!filesByDate.MoveNext())
                     {
                         break;
                     }
-                    logger.Info("LOG_DELETING_RAW_RESULTS_FILE_MANY_FILES", dates.Current, NumberOfFilesToKeep);
-                    DeleteRawResultsFile(dates.Current);
+                    mLogger.Info("LOG_DELETING_RAW_RESULTS_FILE_MANY_FILES", filesByDate.Current, NumberOfFilesToKeep);
+                    DeleteRawResultsFile(filesByDate.Current);
                 }
             }
         }
@@ -1818,7 +1818,7 @@ namespace ResultProcessingTool
             {
                 if (DeserializationProfile.IsResultsFile(file))
                 {
-                    logger.Info("LOG_DELETING_RAW_RESULTS_FILE", file, NumberOfFilesToKeep);
+                    mLogger.Info("LOG_DELETING_RAW_RESULTS_FILE", file, NumberOfFilesToKeep);
                     DeleteRawResultsFile(file);
                 }
             }
@@ -1964,26 +1964,26 @@ namespace ResultProcessingTool
                 var outbox = profile.GetValString(PROFILE_OUTBOX, 0);
                 var activeOnStartup = profile.GetValBoolean(PROFILE_ACTIVE_ON_STARTUP, 0);
 
-                var deserialization = new DeserializationProfile(mEngine, profileName, profileGuid, inbox, outbox);
+                var newProfile = new DeserializationProfile(mEngine, profileName, profileGuid, inbox, outbox);
 
                 var callbacksFilePath = profile.GetValString(PROFILE_CALLBACKS_FILE_PATH, 0);
                 // pasting doesn't handle errors.
                 string errorOut;
                 if (CallbacksFile.ValidateCallbacksFilePath(mEngine, callbacksFilePath, out errorOut))
                 {
-                    deserialization.CallbacksFile = new CallbacksFile(mEngine, callbacksFilePath);
+                    newProfile.CallbacksFile = new CallbacksFile(mEngine, callbacksFilePath);
                 }
 
-                var proConfGuid = profile.GetValString(PROFILE_RESULT_PROCESSING_CONFIGURATION_ID, 0);
-                var proConf = Utils.GetConfigurationSetForGUID(proConfGuid);
-                if (proConf != null)
+                var configurationSetGuid = profile.GetValString(PROFILE_RESULT_PROCESSING_CONFIGURATION_ID, 0);
+                var configurationSet = Utils.GetConfigurationSetForGUID(configurationSetGuid);
+                if (configurationSet != null)
                 {
-                    deserialization.ResultProcessingConfigurationSet = proConf;
+                    newProfile.ResultProcessingConfigurationSet = configurationSet;
                 }
 
-                logger.Debug("LOG_READ_PROFILE_FROM_CLIPBOARD", deserialization.Name);
+                mLogger.Debug("LOG_READ_PROFILE_FROM_CLIPBOARD", newProfile.Name);
 
-                profiles.Add(deserialization);
+                profiles.Add(newProfile);
             }
             return profiles;
         }
@@ -2038,16 +2038,16 @@ namespace ResultProcessingTool
                         profilesWithBadCallbacksFile.Add(string.Format("{0}: {1}", newProfile.Name, errorOut));
                     }
 
-                    var proConfGuid = profile.GetValString(PROFILE_RESULT_PROCESSING_CONFIGURATION_ID, 0);
-                    var proConf = Utils.GetConfigurationSetForGUID(proConfGuid);
-                    if (proConf != null)
+                    var configurationSetGuid = profile.GetValString(PROFILE_RESULT_PROCESSING_CONFIGURATION_ID, 0);
+                    var configurationSet = Utils.GetConfigurationSetForGUID(configurationSetGuid);
+                    if (configurationSet != null)
                     {
-                        newProfile.ResultProcessingConfigurationSet = proConf;
+                        newProfile.ResultProcessingConfigurationSet = configurationSet;
                     }
                     else
                     {
                         profilesWithBadConfigurationGUID.Add(newProfile.Name);
-                        logger.Error("LOG_RESULT_PROCESSING_CONFIGURATION_SET_NOT_FOUND", newProfile, proConfGuid);
+                        mLogger.Error("LOG_RESULT_PROCESSING_CONFIGURATION_SET_NOT_FOUND", newProfile, configurationSetGuid);
                     }
 
                     if (activeOnStartup)
@@ -2062,7 +2062,7 @@ namespace ResultProcessingTool
                         }
                     }
 
-                    logger.Debug("LOG_READ_PROFILE", newProfile.Name);
+                    mLogger.Debug("LOG_READ_PROFILE", newProfile.Name);
                 }
                 catch (Exception e)
                 {
@@ -2075,7 +2075,7 @@ namespace ResultProcessingTool
                     {
                         profilesWithErrorsNames.Add(new KeyValuePair<string, string>(profileName, e.Message));
                     }
-                    logger.Error("LOG_ERROR_READING_PROFILE", e.Message);
+                    mLogger.Error("LOG_ERROR_READING_PROFILE", e.Message);
                 }
             }
 
@@ -2150,7 +2150,7 @@ namespace ResultProcessingTool
             NumberOfReportsToShow = (int)OfflineProcessingConfiguration.GetValNumber(REPORTS_SHOWN, 0);
 
             var logInt = (int)OfflineProcessingConfiguration.GetValNumber(MINIMUM_LOGGING_LEVEL, 0);
-            logger.MinimumLoggingLevel = (LoggingLevel)Enum.ToObject(typeof(LoggingLevel), logInt);
+            mLogger.MinimumLoggingLevel = (LoggingLevel)Enum.ToObject(typeof(LoggingLevel), logInt);
         }
 
         // Returns null if problem happens while reading configuration file.
@@ -2167,7 +2167,7 @@ namespace ResultProcessingTool
                 {
                     return configFile;
                 }
-                logger.Debug("LOG_READING_CONFIGURATION", configFile.Path);
+                mLogger.Debug("LOG_READING_CONFIGURATION", configFile.Path);
                 bool success = configFile.ReadFile(TypeConflictHandlerTypes.ConflictHandler_AutoResolve);
                 if (success)
                 {
@@ -2182,7 +2182,7 @@ namespace ResultProcessingTool
             }
             catch (Exception ex)
             {
-                logger.Error("LOG_ERROR_READING_CONFIGURATION", ex.Message);
+                mLogger.Error("LOG_ERROR_READING_CONFIGURATION", ex.Message);
                 return null;
             }
         }
@@ -2200,17 +2200,17 @@ namespace ResultProcessingTool
             catch (Exception ex)
             {
                 var details = Utils.Translate("ERR_COULD_NOT_READ_CONFIGURATION");
-                logger.Error("LOG_ERROR_COULD_NOT_READ_CONFIGURATION", ex.Message);
+                mLogger.Error("LOG_ERROR_COULD_NOT_READ_CONFIGURATION", ex.Message);
                 Utils.ShowErrorMessageBox(details, null);
             }
             OfflineProcessingConfiguration.SetValString(DEFAULT_CALLBACKS_FILE_PATH, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), "");
             OfflineProcessingConfiguration.SetValBoolean(SHOW_REPORTS, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), false);
-            OfflineProcessingConfiguration.SetValNumber(DELETE_FILES_OPTION, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 1);
+            OfflineProcessingConfiguration.SetValNumber(DELETE_FILES_OPTION, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), (int)ResultProcessingTool.DeleteFilesOption.DoNotDelete);
             OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_DAYS_FOR_DELETE, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 30);
             OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_FILES_FOR_DELETE, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 5000);
-            OfflineProcessingConfiguration.SetValNumber(MAXIMUM_CONCURRENCY, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), (double)Math.Min(4, System.Environment.ProcessorCount));
+            OfflineProcessingConfiguration.SetValNumber(MAXIMUM_CONCURRENCY, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), Math.Min(4, System.Environment.ProcessorCount));
             OfflineProcessingConfiguration.SetValNumber(REPORTS_SHOWN, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 100);
-            OfflineProcessingConfiguration.SetValNumber(MINIMUM_LOGGING_LEVEL, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), 5);
+            OfflineProcessingConfiguration.SetValNumber(MINIMUM_LOGGING_LEVEL, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_DoNothingIfExists), (int)LoggingLevel.Fatal);
         }
 
         private void UpdateConfigurationPropertyObjectWithExpandedState()
@@ -2224,7 +2224,7 @@ namespace ResultProcessingTool
             {
                 // Expanded state is not very important data and failing to save it 
                 // should not disturb users
-                logger.Error("LOG_ERROR_EXPANSION_STATE_COULD_NOT_BE_SAVED", ex.Message);
+                mLogger.Error("LOG_ERROR_EXPANSION_STATE_COULD_NOT_BE_SAVED", ex.Message);
             }
         }
 
@@ -2265,7 +2265,7 @@ namespace ResultProcessingTool
 
             PropertyObjectFile configFile = ReadConfigurationPropertyObjectFile();
             configFile.Data.SetPropertyObject(CONFIGURATION_PROPERTY_OBJECT_LOOKUP_STRING, (int)PropertyOptions.PropOption_InsertIfMissing, OfflineProcessingConfiguration.Clone("", 0));
-            logger.Debug("LOG_WRITING_CONFIGURATION", configFile.Path);
+            mLogger.Debug("LOG_WRITING_CONFIGURATION", configFile.Path);
             configFile.TypeUsageList.AddUsedTypes(configFile.Data);
             configFile.WriteFile(WriteFileFormat.WriteFileFormat_Ini);
             return true;
@@ -2275,7 +2275,7 @@ namespace ResultProcessingTool
         {
             try
             {
-                logger.Info("LOG_SHOW_REPORT", reportPath);
+                mLogger.Info("LOG_SHOW_REPORT", reportPath);
                 // add before "already exists" check, because this method could be entered with 
                 // the same report twice, and it will get removed although it exists
                 AddReportToBindingSourceIfDoesNotExist(reportPath);
@@ -2291,7 +2291,7 @@ namespace ResultProcessingTool
                 ReportInformation reportInfo;
                 // found it in BindingSource (the drop-down), mark "Seen", and make sure it is
                 // selected in the drop-down
-                var found = ReportsGenerated.GetIndexAndReportForPath(reportPath, out index, out reportInfo);
+                ReportsGenerated.GetIndexAndReportForPath(reportPath, out index, out reportInfo);
                 reportInfo.Seen = true;
                 mReportsComboBox.SelectedIndex = index;
                 mReportsToolTip.SetToolTip(mReportsComboBox, reportPath);
@@ -2423,12 +2423,12 @@ namespace ResultProcessingTool
             }
         }
 
-        private void OnProfileChanged(DeserializationProfile deserializationConfiguration)
+        private void OnProfileChanged(DeserializationProfile profile)
         {
             RefreshProfiles();
         }
 
-        private void OnProfilesChanged(ProfileCollection deserializationConfigurationCollection)
+        private void OnProfilesChanged(ProfileCollection profiles)
         {
             RefreshProfiles();
         }
@@ -2448,7 +2448,7 @@ namespace ResultProcessingTool
             switch (m.Msg)
             {
                 case WM_QUERYENDSESSION:
-                    sessionEnding = true;
+                    mSessionEnding = true;
                     Application.Exit();
                     break;
             }
@@ -2497,8 +2497,8 @@ namespace ResultProcessingTool
 
         private bool CleanupForClose()
         {
-            var numExecutionsNotComplete = axApplicationMgr.Executions.NumIncomplete > 0;
-            if (numExecutionsNotComplete && IsInteractive)
+            var anyExecutionsIncomplete = axApplicationMgr.Executions.NumIncomplete > 0;
+            if (anyExecutionsIncomplete && IsInteractive)
             {
                 var message = Utils.Translate("CONFIRM_SHUTDOWN");
                 DialogResult result = Utils.ShowWarningMessageBox(message, MessageBoxButtons.YesNo, MessageBoxDefaultButton.Button2);
@@ -2647,8 +2647,7 @@ namespace ResultProcessingTool
             var index = mReportsComboBox.SelectedIndex;
             if (index != -1)
             {
-                var info = mReportsComboBox.Items[index];
-                ReportInformation reportInformation = (ReportInformation)info;
+                var reportInformation = (ReportInformation)mReportsComboBox.Items[index];
                 UpdateInterfaceWithReport(reportInformation.ReportPath);
             }
         }
@@ -2838,7 +2837,7 @@ namespace ResultProcessingTool
                 dialog.NumberOfDaysForDelete = NumberOfDaysForDelete;
                 dialog.MaximumConcurrency = MaximumConcurrency;
                 dialog.NumberOfReportsToShow = NumberOfReportsToShow;
-                dialog.MinimumLoggingLevel = logger.MinimumLoggingLevel;
+                dialog.MinimumLoggingLevel = mLogger.MinimumLoggingLevel;
 
                 dialog.ShowDialog();
                 if (dialog.DialogResult == DialogResult.OK)
@@ -2850,9 +2849,9 @@ namespace ResultProcessingTool
 
                     OfflineProcessingConfiguration.SetValNumber(DELETE_FILES_OPTION, (int)PropertyOptions.PropOption_InsertIfMissing, (int)dialog.DeleteFilesOption);
                     DeleteFilesOption = dialog.DeleteFilesOption;
-                    OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_DAYS_FOR_DELETE, (int)PropertyOptions.PropOption_InsertIfMissing, (int)dialog.NumberOfDaysForDelete);
+                    OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_DAYS_FOR_DELETE, (int)PropertyOptions.PropOption_InsertIfMissing, dialog.NumberOfDaysForDelete);
                     NumberOfDaysForDelete = dialog.NumberOfDaysForDelete;
-                    OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_FILES_FOR_DELETE, (int)PropertyOptions.PropOption_InsertIfMissing, (int)dialog.NumberOfFilesForDelete);
+                    OfflineProcessingConfiguration.SetValNumber(NUMBER_OF_FILES_FOR_DELETE, (int)PropertyOptions.PropOption_InsertIfMissing, dialog.NumberOfFilesForDelete);
                     NumberOfFilesToKeep = dialog.NumberOfFilesForDelete;
 
                     OfflineProcessingConfiguration.SetValNumber(MAXIMUM_CONCURRENCY, (int)PropertyOptions.PropOption_InsertIfMissing, dialog.MaximumConcurrency);
@@ -2862,7 +2861,7 @@ namespace ResultProcessingTool
                     NumberOfReportsToShow = dialog.NumberOfReportsToShow;
 
                     OfflineProcessingConfiguration.SetValNumber(MINIMUM_LOGGING_LEVEL, (int)PropertyOptions.PropOption_InsertIfMissing, (int)dialog.MinimumLoggingLevel);
-                    logger.MinimumLoggingLevel = dialog.MinimumLoggingLevel;
+                    mLogger.MinimumLoggingLevel = dialog.MinimumLoggingLevel;
                 }
             }
         }
@@ -3134,7 +3133,7 @@ namespace ResultProcessingTool
 
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (!sessionEnding)
+            if (!mSessionEnding)
             {
                 if (!axApplicationMgr.Shutdown())
                 {
@@ -3144,7 +3143,7 @@ namespace ResultProcessingTool
                 // since we will not quit yet, it must still be possible for 
                 // the user to display and reset localization strings in any
                 // open dialogs, therefore we cannot dispose right away
-                localizer = null;
+                mLocalizer = null;
             }
         }
 
@@ -3159,8 +3158,7 @@ namespace ResultProcessingTool
             var index = mReportsComboBox.SelectedIndex;
             if (index != -1)
             {
-                var info = mReportsComboBox.Items[index];
-                var reportInformation = info as ReportInformation;
+                var reportInformation = mReportsComboBox.Items[index] as ReportInformation;
                 if (reportInformation != null)
                 {
                     using (new AutoWaitCursor())
@@ -3191,25 +3189,25 @@ namespace ResultProcessingTool
                     var matchCase = dialog.MatchCase;
                     var profileName = dialog.SearchInProfile;
 
-                    Func<string, string, bool> Comparer = null;
+                    Func<string, string, bool> comparer = null;
                     if (exactMatch)
                     {
-                        Comparer = (str1, str2) => { return str1 == str2; };
+                        comparer = (str1, str2) => { return str1 == str2; };
                     }
                     else
                     {
-                        Comparer = (str1, str2) => { return str1.Contains(str2); };
+                        comparer = (str1, str2) => { return str1.Contains(str2); };
                     }
 
-                    Func<string, string> Formatter = null;
+                    Func<string, string> formatter = null;
                     if (matchCase)
                     {
-                        Formatter = (str) => { return str; };
+                        formatter = (str) => { return str; };
                     }
                     else
                     {
                         textToFind = textToFind.ToLowerInvariant();
-                        Formatter = (str) => { return str.ToLowerInvariant(); };
+                        formatter = (str) => { return str.ToLowerInvariant(); };
                     }
 
                     bool found = false;
@@ -3217,14 +3215,14 @@ namespace ResultProcessingTool
                     {
                         case FindOption.FindByPath:
                             found = mProfilesControl.SelectFile(profileName,
-                                (fileName) => { return Comparer(fileName, textToFind); },
-                                LongPath.GetFileName, Formatter);
+                                (fileName) => { return comparer(fileName, textToFind); },
+                                LongPath.GetFileName, formatter);
                             break;
 
                         case FindOption.FindByTSRID:
                             found = mProfilesControl.SelectFile(profileName,
-                                (tsrId) => { return Comparer(tsrId, textToFind); },
-                                (path) => { return OfflineProcessingUtilities.GetRawResultsFileID(mEngine, path); }, Formatter);
+                                (tsrId) => { return comparer(tsrId, textToFind); },
+                                (path) => { return OfflineProcessingUtilities.GetRawResultsFileID(mEngine, path); }, formatter);
                             break;
                     }
                     if (!found)
@@ -3245,10 +3243,10 @@ namespace ResultProcessingTool
                 {
                     selectedProfile.Active = !selectedProfile.Active;
                 }
-                catch (Exception ae)
+                catch (Exception ex)
                 {
                     // activating may fail if don't have a proper inbox directory
-                    Utils.ShowErrorMessageBox(ae.Message, null);
+                    Utils.ShowErrorMessageBox(ex.Message, null);
                 }
             }
         }
