@@ -90,7 +90,7 @@ namespace ResultProcessingTool.Tests
                 {
                     var form = UI.Start();
                     var profile = UI.Field<ProfileCollection>(form, "mProfilesCollection").Profiles.Single();
-                    UI.Click(form, "minimizeToSystemTryMenuItem");
+                    UI.Click(form, "minimizeToSystemTrayMenuItem");
                     Assert.True(form.IsInTray && !form.Visible);
                     UI.Call(form, "mNotifyIcon_MouseDoubleClick", null, Mouse(MouseButtons.Left));
                     Assert.True(!form.IsInTray && form.Visible);

@@ -18,8 +18,6 @@ using ResultProcessingTool.Properties;
 using TSSyncLib;
 using ManagedModelSupport;
 
-using LongString = System.String;
-
 namespace ResultProcessingTool
 {
     public class MainForm : System.Windows.Forms.Form
@@ -44,7 +42,7 @@ namespace ResultProcessingTool
         private System.Windows.Forms.MenuItem helpMenu;
         private System.Windows.Forms.MenuItem aboutBoxItem;
         private Localizer mLocalizer;
-        private System.Windows.Forms.MenuItem minimizeToSystemTryMenuItem;
+        private System.Windows.Forms.MenuItem minimizeToSystemTrayMenuItem;
         private ColumnHeader unprocessedFileColumnHeader;
         private ColumnHeader fileDateTimeColumnHeader;
         private ColumnHeader uutsColumnHeader;
@@ -69,25 +67,25 @@ namespace ResultProcessingTool
         public const string TESTING_QUEUE_NAME = "*ni_offline_processing_utility_testing";
         public const string TESTING_STATE_READY = "Ready";
 
-        private const LongString CONFIGURATION_PROPERTY_OBJECT_LOOKUP_STRING = "OfflineProcessingUtilityConfigurationSet";
+        private const string CONFIGURATION_PROPERTY_OBJECT_LOOKUP_STRING = "OfflineProcessingUtilityConfigurationSet";
 
-        private const LongString DEFAULT_CALLBACKS_FILE_PATH = "DefaultCallbacksFile";
-        private const LongString SHOW_REPORTS = "ShowReports";
-        private const LongString DELETE_FILES_OPTION = "DeleteOption";
-        private const LongString NUMBER_OF_DAYS_FOR_DELETE = "NumberOfDaysForDelete";
-        private const LongString NUMBER_OF_FILES_FOR_DELETE = "NumberOfFilesForDelete";
-        private const LongString MAXIMUM_CONCURRENCY = "MaximumConcurrency";
-        private const LongString REPORTS_SHOWN = "ReportsShown";
-        private const LongString MINIMUM_LOGGING_LEVEL = "MinimumLoggingLevel";
-        private const LongString EXPANDED_STATE = "ExpandedState";
-        private const LongString PROFILES = "Profiles";
-        private const LongString PROFILE_NAME = "ProfileName";
-        private const LongString PROFILE_GUID = "ProfileGuid";
-        private const LongString PROFILE_RESULT_PROCESSING_CONFIGURATION_ID = "ProfileResultProcessingConfigurationID";
-        private const LongString PROFILE_CALLBACKS_FILE_PATH = "ProfileCallbacksFilePath";
-        private const LongString PROFILE_ACTIVE_ON_STARTUP = "ProfileActiveOnStartup";
-        private const LongString PROFILE_OUTBOX = "ProfileOutbox";
-        private const LongString PROFILE_INBOX = "ProfileInbox";
+        private const string DEFAULT_CALLBACKS_FILE_PATH = "DefaultCallbacksFile";
+        private const string SHOW_REPORTS = "ShowReports";
+        private const string DELETE_FILES_OPTION = "DeleteOption";
+        private const string NUMBER_OF_DAYS_FOR_DELETE = "NumberOfDaysForDelete";
+        private const string NUMBER_OF_FILES_FOR_DELETE = "NumberOfFilesForDelete";
+        private const string MAXIMUM_CONCURRENCY = "MaximumConcurrency";
+        private const string REPORTS_SHOWN = "ReportsShown";
+        private const string MINIMUM_LOGGING_LEVEL = "MinimumLoggingLevel";
+        private const string EXPANDED_STATE = "ExpandedState";
+        private const string PROFILES = "Profiles";
+        private const string PROFILE_NAME = "ProfileName";
+        private const string PROFILE_GUID = "ProfileGuid";
+        private const string PROFILE_RESULT_PROCESSING_CONFIGURATION_ID = "ProfileResultProcessingConfigurationID";
+        private const string PROFILE_CALLBACKS_FILE_PATH = "ProfileCallbacksFilePath";
+        private const string PROFILE_ACTIVE_ON_STARTUP = "ProfileActiveOnStartup";
+        private const string PROFILE_OUTBOX = "ProfileOutbox";
+        private const string PROFILE_INBOX = "ProfileInbox";
 
         private Logger mLogger;
         private System.Windows.Forms.MenuItem exitWhenDoneMenuItem;
@@ -968,7 +966,7 @@ namespace ResultProcessingTool
             this.fileMenu = new System.Windows.Forms.MenuItem();
             this.settingsMenuItem = new System.Windows.Forms.MenuItem();
             this.logViewerMenuItem = new System.Windows.Forms.MenuItem();
-            this.minimizeToSystemTryMenuItem = new System.Windows.Forms.MenuItem();
+            this.minimizeToSystemTrayMenuItem = new System.Windows.Forms.MenuItem();
             this.exitWhenDoneMenuItem = new System.Windows.Forms.MenuItem();
             this.exitMenuItem = new System.Windows.Forms.MenuItem();
             this.editMenu = new System.Windows.Forms.MenuItem();
@@ -1069,7 +1067,7 @@ namespace ResultProcessingTool
             this.settingsMenuItem,
             this.logViewerMenuItem,
             menuItem1,
-            this.minimizeToSystemTryMenuItem,
+            this.minimizeToSystemTrayMenuItem,
             menuItem2,
             this.exitWhenDoneMenuItem,
             this.exitMenuItem});
@@ -1087,11 +1085,11 @@ namespace ResultProcessingTool
             this.logViewerMenuItem.Text = "SHOW_LOG_VIEWER";
             this.logViewerMenuItem.Click += new System.EventHandler(this.logViewerMenuItem_Click);
             // 
-            // minimizeToSystemTryMenuItem
+            // minimizeToSystemTrayMenuItem
             // 
-            this.minimizeToSystemTryMenuItem.Index = 3;
-            this.minimizeToSystemTryMenuItem.Text = "MINIMIZE_TO_SYSTEM_TRAY";
-            this.minimizeToSystemTryMenuItem.Click += new System.EventHandler(this.minimizeToSystemTryMenuItem_Click);
+            this.minimizeToSystemTrayMenuItem.Index = 3;
+            this.minimizeToSystemTrayMenuItem.Text = "MINIMIZE_TO_SYSTEM_TRAY";
+            this.minimizeToSystemTrayMenuItem.Click += new System.EventHandler(this.minimizeToSystemTrayMenuItem_Click);
             // 
             // exitWhenDoneMenuItem
             // 
@@ -1882,7 +1880,7 @@ namespace ResultProcessingTool
         private Dictionary<string, LongFileInfo> GetFiles(string directory, string pattern)
         {
             var result = new Dictionary<string, LongFileInfo>(StringComparer.OrdinalIgnoreCase);
-            LongString fullFilePath;
+            string fullFilePath;
             using (var find = new Win32Wrap.FindFirstFileW_Wrapper())
             {
                 Win32.WIN32_FIND_DATAW findData;
@@ -2138,7 +2136,7 @@ namespace ResultProcessingTool
         private void UpdateSettingsFromConfiguration()
         {
 
-            LongString callbacksFilePath = OfflineProcessingConfiguration.GetValString(DEFAULT_CALLBACKS_FILE_PATH, 0);
+            string callbacksFilePath = OfflineProcessingConfiguration.GetValString(DEFAULT_CALLBACKS_FILE_PATH, 0);
             mProfilesCollection.DefaultCallbacksFile = new CallbacksFile(mEngine, callbacksFilePath);
             UpdateStatusPaneWithPath(StatusPane.DefaultCallbacksFile, "SELECTED_DEFAULT_CALLBACKS_FILE", mProfilesCollection.DefaultCallbacksFile.Path, "NONE");
 
@@ -2160,7 +2158,7 @@ namespace ResultProcessingTool
         {
             try
             {
-                LongString configFilePath = GetConfigurationFilePath();
+                string configFilePath = GetConfigurationFilePath();
                 var configFile = mEngine.NewPropertyObjectFile(PropertyObjectFileTypes.FileType_GenericFile);
                 configFile.Path = configFilePath;
                 if (!LongFile.Exists(configFilePath))
@@ -2271,7 +2269,7 @@ namespace ResultProcessingTool
             return true;
         }
 
-        private void UpdateInterfaceWithReport(LongString reportPath)
+        private void UpdateInterfaceWithReport(string reportPath)
         {
             try
             {
@@ -2866,7 +2864,7 @@ namespace ResultProcessingTool
             }
         }
 
-        private void minimizeToSystemTryMenuItem_Click(object sender, EventArgs e)
+        private void minimizeToSystemTrayMenuItem_Click(object sender, EventArgs e)
         {
             IsInTray = true;
         }
