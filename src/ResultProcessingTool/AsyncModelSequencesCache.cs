@@ -9,13 +9,13 @@ namespace ResultProcessingTool
     {
         private const Int32 GetSequenceFileFlags = 107;
 
-        private Boolean alreadyDisposed = false;
-        private Boolean initialized = false;
+        private Boolean mDisposed = false;
+        private Boolean mInitialized = false;
         private Engine mEngine = null;
         private SequenceFile mModelSupportFile = null;
-        private SequenceFile niResultSerializerFile = null;
+        private SequenceFile mOfflineResultsGeneratorFile = null;
 
-        private Object InitializationLock = new Object();
+        private Object mInitializationLock = new Object();
 
         public AsyncModelSequencesCache(Engine engine)
         {
@@ -31,23 +31,23 @@ namespace ResultProcessingTool
 
         private void Initialize()
         {
-            if (!initialized)
+            if (!mInitialized)
             {
-                lock (InitializationLock)
+                lock (mInitializationLock)
                 {
-                    if (!initialized)
+                    if (!mInitialized)
                     {
                         mModelSupportFile = mEngine.GetSequenceFileEx("ModelSupport.seq", 
                             GetSequenceFileFlags, 
                             TypeConflictHandlerTypes.ConflictHandler_Prompt);
 
-                        niResultSerializerFile = mEngine.GetSequenceFileEx("NI_OfflineResultsGenerator.seq", 
+                        mOfflineResultsGeneratorFile = mEngine.GetSequenceFileEx("NI_OfflineResultsGenerator.seq", 
                             GetSequenceFileFlags,
                             TypeConflictHandlerTypes.ConflictHandler_Prompt);
 
                         // keep the compiler from reordering
                         Thread.MemoryBarrier();
-                        initialized = true;
+                        mInitialized = true;
                     }
                 }
             }
@@ -55,7 +55,7 @@ namespace ResultProcessingTool
 
         private void Dispose(Boolean isDisposing)
         {
-            if (alreadyDisposed)
+            if (mDisposed)
                 return;
 
             try
@@ -73,18 +73,18 @@ namespace ResultProcessingTool
 
             try
             {
-                if (niResultSerializerFile != null)
+                if (mOfflineResultsGeneratorFile != null)
                 {
-                    mEngine.ReleaseSequenceFileEx(niResultSerializerFile, 0);
+                    mEngine.ReleaseSequenceFileEx(mOfflineResultsGeneratorFile, 0);
                 }
 
-                niResultSerializerFile = null;
+                mOfflineResultsGeneratorFile = null;
             }
             catch (Exception)
             {
             }
 
-            alreadyDisposed = true;
+            mDisposed = true;
         }
 
         public void Dispose()

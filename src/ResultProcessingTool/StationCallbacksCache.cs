@@ -8,7 +8,7 @@ namespace ResultProcessingTool
         private SequenceFile mUserStationCallbacksFile = null;
         private SequenceFile mNIStationCallbacksFile = null;
         private Engine mEngine = null;
-        private bool _disposed;
+        private bool mDisposed;
         public StationCallbacksCache(Engine engine)
         {
             mEngine = engine;
@@ -32,7 +32,7 @@ namespace ResultProcessingTool
             {
 
             }
-            _disposed = false;
+            mDisposed = false;
 
         }
 
@@ -43,7 +43,7 @@ namespace ResultProcessingTool
 
         protected virtual void Dispose(bool disposing)
         {
-            if (_disposed == false)
+            if (mDisposed == false)
             {
                 if (disposing == true)
                 {
@@ -62,7 +62,7 @@ namespace ResultProcessingTool
                 mEngine = null;
                 mUserStationCallbacksFile = null;
                 mNIStationCallbacksFile = null;
-                _disposed = true;
+                mDisposed = true;
             }
         }
     }
