@@ -85,7 +85,7 @@ namespace ResultProcessingTool.Tests
                         UI.Field<ListBox>(dialog, "lstProfiles").SelectedIndex = 0;
                         UI.Field<Button>(dialog, "btnOk").PerformClick();
                     };
-                    form.EvaluateCommandLineArgs(new[] { "/shellopen", station.Write("clicked.tsr", ProcessingTests.Tsr("C", false, "SN-1")) }, false);
+                    form.EvaluateCommandLineArgs(new[] { "/shellopen", station.Write("clicked.tsr", ProcessingTests.Tsr("C", false, "SN-1")) + " " }, false);
                     Assert.StartsWith("AskForProfileDialog", dialogs.All);
                     Assert.True(UI.Pump(() => File.Exists(Path.Combine(profile.OutboxDirectory, "clicked.tsr"))));
                     Assert.False(profile.Active);

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
 using Xunit;
@@ -24,7 +26,7 @@ namespace ResultProcessingTool.Tests
         {
             UI.Run(() =>
             {
-                using (new TestStation())
+                using (var station = new TestStation())
                 using (var dialogs = new Dialogs())
                 {
                     var configuration = new Engine().NewPropertyObject(PropertyValueTypes.PropValType_Container, false, "", 0);
@@ -50,6 +52,18 @@ namespace ResultProcessingTool.Tests
                     dialogs.Answer = DialogResult.Cancel;
                     Assert.False(OfflineResultsGeneratorConfigurationDialog.Display(configuration));
                     Assert.Equal(changed, Values(configuration));
+
+                    var utility = station.Write("Tools/Offline Results Processing Utility/" + (Environment.Is64BitProcess ? "64-bit" : "32-bit") + "/OfflineResultsProcessingUtility.exe", "");
+                    File.Copy("/bin/true", utility, true);
+                    var waitCursorClearedOnItsThread = false;
+                    dialogs.OnDialog = dialog =>
+                    {
+                        UI.Field<Button>(dialog, "openOfflineUtilityButton").PerformClick();
+                        dialog.CursorChanged += (sender, e) => waitCursorClearedOnItsThread = !dialog.UseWaitCursor && !dialog.InvokeRequired;
+                        UI.Pump(() => !dialog.UseWaitCursor, 6000);
+                    };
+                    OfflineResultsGeneratorConfigurationDialog.Display(configuration);
+                    Assert.True(waitCursorClearedOnItsThread);
                 }
             });
         }

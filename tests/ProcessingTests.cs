@@ -61,6 +61,11 @@ namespace ResultProcessingTool.Tests
 
                     UI.Field<ToolStripMenuItem>(form, "mnuItemCopyPath").PerformClick();
                     Assert.Equal(combo.SelectedValue, Clipboard.GetText());
+
+                    var shown = combo.Text.TrimEnd('*');
+                    File.Delete(((ReportInformation)combo.Items[1]).ReportPath);
+                    UI.Field<Button>(form, "mNextButton").PerformClick();
+                    Assert.Contains(shown, UI.Field<Control>(form, "axStatusBar").Controls.Cast<Control>().Select(pane => pane.Text).Single(text => text.StartsWith("Report")));
                     UI.Exit(form);
                     Assert.True(dialogs.Texts.Count == 0, dialogs.All);
                 }

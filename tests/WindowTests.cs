@@ -54,7 +54,8 @@ namespace ResultProcessingTool.Tests
                     foreach (var find in new[] { new { Text = "line1", Option = FindOption.FindByPath, Exact = false, Found = "Line1_Unit.tsr", Profile = (string)null },
                         new { Text = "ID-8", Option = FindOption.FindByTSRID, Exact = true, Found = "Other.tsr", Profile = (string)null },
                         new { Text = "ID", Option = FindOption.FindByTSRID, Exact = true, Found = (string)null, Profile = (string)null },
-                        new { Text = "line1", Option = FindOption.FindByPath, Exact = false, Found = (string)null, Profile = "Profile 2" } })
+                        new { Text = "line1", Option = FindOption.FindByPath, Exact = false, Found = (string)null, Profile = "Profile 2" },
+                        new { Text = "", Option = FindOption.FindByPath, Exact = false, Found = (string)null, Profile = (string)null } })
                     {
                         dialogs.OnDialog = dialog =>
                         {
@@ -65,6 +66,7 @@ namespace ResultProcessingTool.Tests
                                 findDialog.FindOption = find.Option;
                                 findDialog.ExactMatch = find.Exact;
                                 findDialog.SearchInProfile = find.Profile;
+                                UI.Field<Button>(findDialog, "btnOk").PerformClick();
                             }
                         };
                         tree.SelectedNode = null;
@@ -72,7 +74,7 @@ namespace ResultProcessingTool.Tests
                         var selected = tree.SelectedNode == null ? null : tree.SelectedNode.Tag as RawResultsFile;
                         Assert.Equal(find.Found, selected == null ? null : Path.GetFileName(selected.Path));
                     }
-                    Assert.Equal(6, dialogs.Texts.Count);
+                    Assert.Equal(7, dialogs.Texts.Count);
                     Assert.Contains("No matching file", dialogs.Texts[3]);
                     Assert.Contains("No matching file", dialogs.Texts[5]);
                     UI.Exit(form);

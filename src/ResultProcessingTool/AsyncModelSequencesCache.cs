@@ -35,7 +35,7 @@ namespace ResultProcessingTool
             {
                 lock (mInitializationLock)
                 {
-                    if (!mInitialized)
+                    if (!mInitialized && !mDisposed)
                     {
                         mModelSupportFile = mEngine.GetSequenceFileEx("ModelSupport.seq", 
                             GetSequenceFileFlags, 
@@ -89,7 +89,10 @@ namespace ResultProcessingTool
 
         public void Dispose()
         {
-            Dispose(true);
+            lock (mInitializationLock)
+            {
+                Dispose(true);
+            }
             GC.SuppressFinalize(this);
         }
     }

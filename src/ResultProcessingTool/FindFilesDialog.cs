@@ -147,7 +147,7 @@ namespace ResultProcessingTool
 
         private void btnOk_Click(object sender, EventArgs e)
         {
-            if (txtTextToFind.Text.Length >= 0)
+            if (txtTextToFind.Text.Length > 0)
             {
                 DialogResult = DialogResult.OK;
             }

@@ -581,7 +581,7 @@ namespace ResultProcessingTool
             // Trim all arguments
             for (int i = 0; i < args.Length; ++i)
             {
-                args[i].Trim();
+                args[i] = args[i].Trim();
             }
 
             mLogger.Info("LOG_RECEIVED_COMMAND_LINE_ARGS", string.Join(",", args));
@@ -2277,13 +2277,7 @@ namespace ResultProcessingTool
                 // add before "already exists" check, because this method could be entered with 
                 // the same report twice, and it will get removed although it exists
                 AddReportToBindingSourceIfDoesNotExist(reportPath);
-                try
-                {
-                    mReportViewer.UpdateFromFile(reportPath);
-                }
-                catch
-                {
-                }
+                mReportViewer.UpdateFromFile(reportPath);
                 UpdateStatusPaneWithPath(StatusPane.CurrentlySelectedReport, "SELECTED_REPORT", reportPath, "NONE");
                 int index;
                 ReportInformation reportInfo;

@@ -286,19 +286,21 @@ namespace ResultProcessingTool
 
 			try
 			{
-				var process = new System.Diagnostics.Process();
-				process.StartInfo = startInfo;
-				process.Start();
-				var processEnded = process.WaitForExit( 5000 );
-				if ( processEnded )
+				using ( var process = new System.Diagnostics.Process() )
 				{
-					var processExitCode = process.ExitCode;
-					if ( processExitCode == 0 )
-						UpdateLaunchOnStartupButtonText();
-					else
+					process.StartInfo = startInfo;
+					process.Start();
+					var processEnded = process.WaitForExit( 5000 );
+					if ( processEnded )
 					{
-						var message = Utils.Translate( "CANNOT_WRITE_TO_REGISTRY" );
-						Utils.ShowErrorMessageBox( message );
+						var processExitCode = process.ExitCode;
+						if ( processExitCode == 0 )
+							UpdateLaunchOnStartupButtonText();
+						else
+						{
+							var message = Utils.Translate( "CANNOT_WRITE_TO_REGISTRY" );
+							Utils.ShowErrorMessageBox( message );
+						}
 					}
 				}
 			}

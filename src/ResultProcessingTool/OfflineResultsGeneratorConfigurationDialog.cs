@@ -104,7 +104,7 @@ namespace ResultProcessingTool
 
 		private OfflineProcessingUtilities Utils { get; set; }
 
-		private System.Threading.Timer SetDefaultCursorTimer { get; set; }
+		private System.Windows.Forms.Timer SetDefaultCursorTimer { get; set; }
 
 		/// <summary>
 		/// Private constructor; use Display to show the dialog.
@@ -125,7 +125,8 @@ namespace ResultProcessingTool
 			localizer.LocalizeForm(this, cLocalizedStringSection, false);
 
 			SetToControls();
-			SetDefaultCursorTimer = new System.Threading.Timer(ChangeCursorToDefault, null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+			SetDefaultCursorTimer = new System.Windows.Forms.Timer { Interval = 4000 };
+			SetDefaultCursorTimer.Tick += ChangeCursorToDefault;
 		}
 
 		private void SetToControls()
@@ -291,7 +292,7 @@ namespace ResultProcessingTool
 				arguments += TSHelper.MakeEnvironmentArg(environmentPath);
 
 				Process.Start(path, arguments);
-				SetDefaultCursorTimer.Change(4000, System.Threading.Timeout.Infinite);
+				SetDefaultCursorTimer.Start();
 			}
 			else
 			{
@@ -304,8 +305,9 @@ namespace ResultProcessingTool
 			}
 		}
 
-		private void ChangeCursorToDefault(object data)
+		private void ChangeCursorToDefault(object sender, EventArgs e)
 		{
+			SetDefaultCursorTimer.Stop();
 			this.UseWaitCursor = false;
 		}
 
@@ -330,6 +332,10 @@ namespace ResultProcessingTool
 			if (disposing && (components != null))
 			{
 				components.Dispose();
+			}
+			if (disposing)
+			{
+				SetDefaultCursorTimer.Dispose();
 			}
 			base.Dispose(disposing);
 		}
