@@ -6,6 +6,7 @@ namespace OfflineProcessingUtilityProfilesControl
 {
     /// <summary>
     /// Keeps the messages that the Logger passes on, and tells the log viewer of each new one.
+    /// Lock the handler to read Messages and subscribe to MessageLogged with no message between.
     /// </summary>
     public class LogMessageHandler
     {
@@ -17,7 +18,7 @@ namespace OfflineProcessingUtilityProfilesControl
         {
             get
             {
-                lock (mMessages)
+                lock (this)
                 {
                     return new List<LogMessage>(mMessages);
                 }
@@ -26,14 +27,14 @@ namespace OfflineProcessingUtilityProfilesControl
 
         internal void HandleMessage(LogMessage message)
         {
-            lock (mMessages)
+            lock (this)
             {
                 mMessages.Add(message);
-            }
-            var messageLogged = MessageLogged;
-            if (messageLogged != null)
-            {
-                messageLogged(message);
+                var messageLogged = MessageLogged;
+                if (messageLogged != null)
+                {
+                    messageLogged(message);
+                }
             }
         }
     }

@@ -33,11 +33,14 @@ namespace OfflineProcessingUtilityProfilesControl
             Utils = new OfflineProcessingUtilities(engine);
             Handler = logMessageHandler;
             CreateHandle();
-            foreach (var message in logMessageHandler.Messages)
+            lock (logMessageHandler)
             {
-                AddMessage(message);
+                foreach (var message in logMessageHandler.Messages)
+                {
+                    AddMessage(message);
+                }
+                logMessageHandler.MessageLogged += OnMessageLogged;
             }
-            logMessageHandler.MessageLogged += OnMessageLogged;
         }
 
         public void CloseHandler()
