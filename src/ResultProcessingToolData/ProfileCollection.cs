@@ -42,6 +42,7 @@ namespace ResultProcessingToolData
             DefaultCallbacksFile = new CallbacksFile(engine, "");
             mOwner.HandleCreated += (sender, e) =>
             {
+                Thread.MemoryBarrier();
                 if (mPendingNotification)
                 {
                     mPendingNotification = false;
@@ -348,6 +349,12 @@ namespace ResultProcessingToolData
             else
             {
                 mPendingNotification = true;
+                // The handle may have been made, and its HandleCreated handled, since the test above.
+                Thread.MemoryBarrier();
+                if (mOwner.IsHandleCreated)
+                {
+                    Post(callback);
+                }
             }
         }
 
